@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class ResidentIcon2: MonoBehaviour
+{
+	public ResidentIcon residentIcon;
+
+	public void Init(int communityId, int residentId, int rType, float infectionRate, float speedRatio)
+    {
+		string layerName = rType == 1 ? "resident2r" : "resident2";
+		gameObject.layer = LayerMask.NameToLayer(layerName);
+
+		residentIcon.Init(communityId, residentId, rType , infectionRate, false, speedRatio);
+    }
+
+    public void StartMove()
+    {
+		residentIcon.StartMove();
+	}
+}
