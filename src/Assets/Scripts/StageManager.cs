@@ -39,6 +39,28 @@ public class StageManager : MonoBehaviour
 
     }
 
+    public void HandleStartButton()
+    {
+        var stageData = StageData.Instance;
+        stageData.streamNum = 0;
+
+        DataBinder.Instance.OperationMode = 2;
+
+        StreamModeUI.Instance.Reset();
+
+        foreach (var communityData in stageData.communityDatas)
+        {
+            int num = communityData.stageNormalNum + communityData.stageRampageNum + communityData.stageMicroNum;
+            if (num <= 0)
+            {
+                continue;
+            }
+            ResidentsPanel.Instance.GenerateResidents(communityData.id, num, communityData.stageRampageNum, communityData.stageMicroNum, 0, 0);
+        }
+
+        StreamModeUI.Instance.Start();
+    }
+
     public void RestartStage()
     {
         ResidentsPanel.Instance.Clear();

@@ -255,7 +255,7 @@ public class GameUI : MonoBehaviour
         var value = false;
         foreach (var communityData in communityDatas)
         {
-            if (communityData.lockState == CommunityData.LockState.NORMAL)
+            if (communityData.lockState == CommunityData.LockState.UNLOCKED)
             {
                 value = true;
                 break;
@@ -376,7 +376,7 @@ public class GameUI : MonoBehaviour
     {
         DialogPanel.Instance.Confirm("是否确定返回主菜单？", (buttonType) =>
         {
-            if (buttonType == DialogPanel.ButtonType.Left)
+            if (buttonType == DialogPanel.ButtonType.CONFIRM)
             {
                 MainMenu.Instance.Show();
             }
@@ -388,7 +388,7 @@ public class GameUI : MonoBehaviour
         var rewardMoney = 1000;
         DialogPanel.Instance.Confirm(string.Format("完整观看一次广告可获得<color=#008B45>{0}万资金</color>奖励，是否确定要播放广告？", rewardMoney.ToString("N0")), (buttonType) =>
         {
-            if (buttonType == DialogPanel.ButtonType.Left)
+            if (buttonType == DialogPanel.ButtonType.CONFIRM)
             {
                 var suc = AdManager.Instance.ShowRewardVideo(OnAddMoneyAdReward);
                 if (!suc)

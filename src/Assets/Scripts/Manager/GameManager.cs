@@ -47,7 +47,7 @@ public class GameManager : MonoBehaviour
         }
         DialogPanel.Instance.ConfirmSkippable(tip, key, "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
         {
-            if (buttonType == DialogPanel.ButtonType.LEFT) {
+            if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                 if (addDays > 1) {
                     SkipStreamMode(addDays);
 
@@ -843,7 +843,7 @@ public class GameManager : MonoBehaviour
         DialogPanel.Instance.ConfirmSkippable("是否下达全体封闭管理政策？（不包括当日已下达解除封闭政策的小区）",
             "Confirm/AllLockdown", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
         {
-            if (buttonType == DialogPanel.ButtonType.LEFT) {
+            if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                 ProcessLockdownAll();
             }
         });
@@ -872,7 +872,7 @@ public class GameManager : MonoBehaviour
         DialogPanel.Instance.ConfirmSkippable("是否下达全体解除封闭政策？（不包括当日已下达封闭管理政策的小区）",
             "Confirm/AllUnlockdown", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
         {
-            if (buttonType == DialogPanel.ButtonType.LEFT) {
+            if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                 ProcessUnlockdownAll();
             }
         });
@@ -910,7 +910,7 @@ public class GameManager : MonoBehaviour
             DialogPanel.Instance.ConfirmSkippable("医护人员不足，无法开展全员核酸检测，是否继续（部分小区将不进行核酸检测）？",
                 "Confirm/PartAcidTest", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
             {
-                if (buttonType == DialogPanel.ButtonType.LEFT) {
+                if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                     ProcessAcidTestAll();
                 }
             });
@@ -918,7 +918,7 @@ public class GameManager : MonoBehaviour
             DialogPanel.Instance.ConfirmSkippable("是否开展全员核酸检测？",
                 "Confirm/AllAcidTest", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
             {
-                if (buttonType == DialogPanel.ButtonType.LEFT) {
+                if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                     ProcessAcidTestAll();
                 }
             });
@@ -978,7 +978,7 @@ public class GameManager : MonoBehaviour
                 DialogPanel.Instance.Confirm("剩余物资不足，无法给<color=#FF8D1A><b>所有小区</b></color>发放一日份的物资，是否继续？（部分小区将不发放物资）",
                     (DialogPanel.ButtonType buttonType) =>
                     {
-                        if (buttonType == DialogPanel.ButtonType.LEFT) {
+                        if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                             ProcessGrantAll(false);
                         }
                     });
@@ -987,7 +987,7 @@ public class GameManager : MonoBehaviour
                 DialogPanel.Instance.ConfirmSkippable("是否给<color=#FF8D1A><b>所有小区</b></color>发放一日份的物资？",
                     "Confirm/AllGrant", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
                     {
-                        if (buttonType == DialogPanel.ButtonType.LEFT) {
+                        if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                             ProcessGrantAll(false);
                         }
                     });
@@ -1012,7 +1012,7 @@ public class GameManager : MonoBehaviour
                 DialogPanel.Instance.Confirm("剩余物资不足，无法给<color=#FF8D1A><b>所有封闭管理小区</b></color>发放一日份的物资，是否继续？（部分小区将不发放物资）",
                     (DialogPanel.ButtonType buttonType) =>
                     {
-                        if (buttonType == DialogPanel.ButtonType.LEFT) {
+                        if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                             ProcessGrantAll(true);
                         }
                     });
@@ -1021,7 +1021,7 @@ public class GameManager : MonoBehaviour
                 DialogPanel.Instance.ConfirmSkippable("是否给<color=#FF8D1A><b>所有封闭管理小区</b></color>发放一日份的物资？\n（长按可给所有小区发放）",
                     "Confirm/AllGrant", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
                 {
-                    if (buttonType == DialogPanel.ButtonType.LEFT) {
+                    if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                         ProcessGrantAll(true);
                     }
                 });
@@ -1088,7 +1088,7 @@ public class GameManager : MonoBehaviour
                 DialogPanel.Instance.Confirm("方舱容量不足，是否前去扩建？",
                     (DialogPanel.ButtonType buttonType) =>
                     {
-                        if (buttonType == DialogPanel.ButtonType.LEFT) {
+                        if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                             BuildHospitalPanel.Instance.Show();
 
                         }
@@ -1101,7 +1101,7 @@ public class GameManager : MonoBehaviour
             DialogPanel.Instance.ConfirmSkippable("是否将所有居家隔离的感染者拉去方舱隔离？",
                 "Confirm/AllQuarantine", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
                 {
-                    if (buttonType == DialogPanel.ButtonType.LEFT) {
+                    if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                         ProcessQuarantineAll();
                     }
                 });
@@ -1111,14 +1111,14 @@ public class GameManager : MonoBehaviour
                 DialogPanel.Instance.Confirm("方舱容量不足，是否前去扩建？",
                     (DialogPanel.ButtonType buttonType) =>
                     {
-                        if (buttonType == DialogPanel.ButtonType.LEFT) {
+                        if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                             BuildHospitalPanel.Instance.Show();
 
                         } else if (quarantineCapacity > 0) {
                             DialogPanel.Instance.ConfirmSkippable("无法将所有居家隔离的感染者拉去隔离，是否继续？（部分感染者将保持居家隔离）",
                                 "Confirm/PartQuarantine", "本轮不再提示", (DialogPanel.ButtonType innerButtonType) =>
                                 {
-                                    if (innerButtonType == DialogPanel.ButtonType.LEFT) {
+                                    if (innerButtonType == DialogPanel.ButtonType.CONFIRM) {
                                         ProcessQuarantineAll();
                                     }
                                 });
@@ -1128,7 +1128,7 @@ public class GameManager : MonoBehaviour
                 DialogPanel.Instance.ConfirmSkippable("方舱容量不足，无法将所有居家隔离的感染者拉去隔离，是否继续？（部分感染者将保持居家隔离）",
                     "Confirm/PartQuarantine", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
                 {
-                    if (buttonType == DialogPanel.ButtonType.LEFT) {
+                    if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                         ProcessQuarantineAll();
                     }
                 });
@@ -1185,7 +1185,7 @@ public class GameManager : MonoBehaviour
 
     public void HandleObstacleButton()
     {
-        var gameData = GameData.Instance;
+        var gameData = DataBinder.Instance.gameData;
         ObstacleStorePanel.Instance.Show(gameData.obstacleDatas);
     }
 

@@ -111,7 +111,7 @@ public class ObstacleStorePanel : PopUpPanel
 	{
 		DialogPanel.Instance.Confirm("是否确认清除所有已设置的障碍物？", buttonType =>
 		{
-			if (buttonType == DialogPanel.ButtonType.OK)
+			if (buttonType == DialogPanel.ButtonType.CONFIRM)
 			{
 				ObstaclesContainer.Instance.Clear();
 				CommonGameData gameData = DataBinder.Instance.gameData;

@@ -436,7 +436,7 @@ public class CommunityData{
         builder.Append("\"diffY\":").Append(diffY).Append(",");
         builder.Append("\"totalNum\":").Append(totalNum).Append(",");
         builder.Append("\"normalNum\":").Append(stageNormalNum).Append(",");
-        builder.Append("\"ranpageNum\":").Append(stageRampageNum).Append("}");
+        builder.Append("\"rampageNum\":").Append(stageRampageNum).Append("}");
         return builder.ToString();
     }
     public void AddPolicyData(CommunityPolicyData policyData){

@@ -428,7 +428,7 @@ public class CommunityInfoPanel : Panel
 
     public void HandleLockdownButton()
     {
-        if (communityData.lockState != CommunityData.LockState.UNLOCK)
+        if (communityData.lockState != CommunityData.LockState.UNLOCKED)
         {
             return;
         }
