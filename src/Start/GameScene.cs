@@ -45,6 +45,9 @@ public static class GameScene
         Player.RegisterResource("Obstacles/BigWhiteObstacle", bigWhiteObstaclePrefab);
         ObstaclePreviewItem obstaclePreviewItem = Item<ObstaclePreviewItem>("ObstaclePreviewItem");
         obstaclePreviewItem.iconContainer.sizeDelta = new Vector2(150, 150);
+        // 新获得、广告标记显示在角标上
+        obstaclePreviewItem.newText.transform.SetParent(obstaclePreviewItem.markIcon.transform, false);
+        obstaclePreviewItem.adText.transform.SetParent(obstaclePreviewItem.markIcon.transform, false);
         Player.EndAssets();
 
         Player.BeginScene();

@@ -200,7 +200,7 @@ namespace UnityEngine
                 position = worldPosition;
                 rotation = worldRotation;
                 Vector3 parentScale = newParent == null ? Vector3.one : newParent.lossyScale;
-                m_LocalScale = new Vector3(worldScale.x / parentScale.x, worldScale.y / parentScale.y, worldScale.z / parentScale.z);
+                m_LocalScale = new Vector3(Div(worldScale.x, parentScale.x), Div(worldScale.y, parentScale.y), Div(worldScale.z, parentScale.z));
             }
             if (!wasActive && go.activeInHierarchy && !go.isAsset) Player.OnActivated(go);
         }

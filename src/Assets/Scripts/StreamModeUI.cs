@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class StreamModeUI : MonoBehaviour
 {
     // 人群流动模拟时长（秒）
-    public const float STREAM_MODE_TIME = 15f;
+    public const float STREAM_MODE_TIME = 20f;
 
     public static StreamModeUI Instance;
 
