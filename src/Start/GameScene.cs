@@ -13,12 +13,16 @@ public static class GameScene
     private const float MAP_WALL_THICKNESS = 20f;
     private const float RESIDENT_SIZE = 12f;
 
-    // 场景中静态文字
+    // 场景中静态文字（代码只控制显示与否的文字）
     private static readonly Dictionary<string, string> captions = new Dictionary<string, string>
     {
-        { "newText", "新" },
-        { "adText", "广告" },
-        { "tipsText", Constant.TEXT_CLICK_BLANK_CONTINUE },
+        { "ObstaclePreviewItem.newText", "新" },
+        { "ObstaclePreviewItem.adText", "广告" },
+        { "EventPanel.tipsText", Constant.TEXT_CLICK_BLANK_CONTINUE },
+        { "ResultPanel.tipsText", Constant.TEXT_CLICK_CONTINUE },
+        { "BuildHospitalItem.tipsText", "资金不足" },
+        { "CommunityInfoPanel.lockdownTipsText", Constant.TEXT_POLICY_PUBLISHED },
+        { "CommunityInfoPanel.unlockdownTipsText", Constant.TEXT_POLICY_PUBLISHED },
     };
 
     // 可由场景自动生成子节点的字段类型
@@ -105,7 +109,8 @@ public static class GameScene
         }
         FullScreen<StageResultPanel>(canvasTransform);
         FullScreen<ObstacleStorePanel>(canvasTransform, p => p.obstaclePrefab = obstaclePreviewItem.gameObject);
-        FullScreen<DialogPanel>(canvasTransform);
+        DialogPanel dialogPanel = FullScreen<DialogPanel>(canvasTransform);
+        dialogPanel.skipText.transform.SetParent(dialogPanel.skipToggle.transform, false);
         FullScreen<TipsPanel>(canvasTransform);
         FullScreen<LightPromptPanel>(canvasTransform);
         FullScreen<UserPolicyPanel>(canvasTransform);
@@ -167,6 +172,7 @@ public static class GameScene
             Button button = AddButton(Child(subCmdPanel, handler), gameManager, handler);
             button.onClick.AddPersistentListener(gameUI, "HandleSubCmdButton");
         }
+        wiredHandlers.Add((gameUI, "HandleSubCmdButton"));
         GameObject grantButton = Child(subCmdPanel, "grantButton");
         grantButton.AddComponent<Image>();
         gameUI.grantButtonMouseHandler = grantButton.AddComponent<UIMouseHandler>();
@@ -350,7 +356,7 @@ public static class GameScene
                 {
                     AddButton(child, component, FindHandler(component, field.Name));
                 }
-                else if (captions.TryGetValue(field.Name, out string caption))
+                else if (captions.TryGetValue(type.Name + "." + field.Name, out string caption))
                 {
                     child.AddComponent<Text>().text = caption;
                 }
@@ -370,6 +376,10 @@ public static class GameScene
                 if (child is Toggle toggle && type.GetMethod("OnToggleValueChanged") != null)
                 {
                     toggle.onValueChanged.AddPersistentListener(component, "OnToggleValueChanged");
+                }
+                if (child is Text text && captions.TryGetValue(type.Name + "." + field.Name, out string caption))
+                {
+                    text.text = caption;
                 }
                 value = child;
             }
