@@ -14,7 +14,11 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
     }
 
-    public class Sprite : Object { }
+    public class Sprite : Object
+    {
+        // a blank placeholder has no art of its own: one size for all
+        public Rect rect { get; } = new Rect(0, 0, 32, 32);
+    }
 
     public class Material : Object { }
 

@@ -113,8 +113,10 @@ namespace UnityEngine.UI
         public float fillAmount = 1;
         public bool fillClockwise = true;
 
-        /// <summary>No art: the native size of a blank sprite is left as it is.</summary>
-        public void SetNativeSize() { }
+        public void SetNativeSize()
+        {
+            if (sprite != null) ((RectTransform)transform).sizeDelta = sprite.rect.size;
+        }
     }
 
     public class Text : Graphic
