@@ -21,6 +21,7 @@ public static class GameScene
         { "EventPanel.tipsText", Constant.TEXT_CLICK_BLANK_CONTINUE },
         { "ResultPanel.tipsText", Constant.TEXT_CLICK_CONTINUE },
         { "BuildHospitalItem.tipsText", "资金不足" },
+        { "StageResultPanel.firstImage", "首次通关" },
         { "CommunityInfoPanel.lockdownTipsText", Constant.TEXT_POLICY_PUBLISHED },
         { "CommunityInfoPanel.unlockdownTipsText", Constant.TEXT_POLICY_PUBLISHED },
     };
