@@ -11,7 +11,9 @@ public class MenuTests
         using (var game = new GameSession())
         {
             dataPath = game.DataPath;
-            game.Do("wait 2");
+            game.Do("wait 0.5");
+            Assert.DoesNotContain("UserPolicyPanel", game.Screen());
+            game.Do("wait 1.5");
             Assert.Contains("UserPolicyPanel/contentText：欢迎", game.Screen());
             Assert.DoesNotContain("MainMenu/stageButton", game.Screen());
 
