@@ -26,8 +26,6 @@ namespace DG.Tweening
         internal TweenCallback onComplete;
         internal bool killed;
 
-        public bool IsActive() => !killed;
-
         public void Kill(bool complete = false)
         {
             if (killed) return;

@@ -66,7 +66,6 @@ namespace UnityEngine
         {
             float dt = FrameTime * Time.timeScale;
             Time.deltaTime = dt;
-            Time.time += dt;
             var behaviours = ActiveBehaviours();
             foreach (var mb in behaviours)
             {
@@ -89,7 +88,6 @@ namespace UnityEngine
             }
             ProcessDestroys();
             Input.mouseDown = false;
-            Time.frameCount++;
         }
 
         /// <summary>Runs the loop for that many unscaled seconds, or until the game quits.</summary>
@@ -198,8 +196,6 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException);
             }
         }
-
-        internal static bool HasMessage(Type type, string message) => FindMessage(type, message) != null;
 
         private static MethodInfo FindMessage(Type type, string message)
         {

@@ -105,26 +105,11 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? (int)v.GetDouble() : defaultValue;
 
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? (float)v.GetDouble() : defaultValue;
-
-        public static string GetString(string key, string defaultValue = "") =>
-            Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
-
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
 
         public static void DeleteKey(string key)
         {
             if (Values.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
         }
 
         /// <summary>Writes the values to their file (every change is written through as well).</summary>
@@ -174,7 +159,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Application.Log(message?.ToString(), LogType.Log);
-        public static void LogWarning(object message) => Application.Log(message?.ToString(), LogType.Warning);
 
         public static void LogError(object message)
         {
@@ -192,8 +176,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; } = Player.FrameTime;
-        public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1;
     }
 

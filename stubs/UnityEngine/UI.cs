@@ -6,9 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
     public abstract class UnityEventBase
     {
         // calls set in the scene: a target object and the name of its method
@@ -46,30 +43,12 @@ namespace UnityEngine.Events
 
     public class UnityEvent : UnityEventBase
     {
-        private event UnityAction listeners;
-        public void AddListener(UnityAction call) => listeners += call;
-        public void RemoveListener(UnityAction call) => listeners -= call;
-        public void RemoveAllListeners() => listeners = null;
-
-        public void Invoke()
-        {
-            InvokePersistent(new object[0]);
-            listeners?.Invoke();
-        }
+        public void Invoke() => InvokePersistent(new object[0]);
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        private event UnityAction<T0> listeners;
-        public void AddListener(UnityAction<T0> call) => listeners += call;
-        public void RemoveListener(UnityAction<T0> call) => listeners -= call;
-        public void RemoveAllListeners() => listeners = null;
-
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(new object[] { arg0 });
-            listeners?.Invoke(arg0);
-        }
+        public void Invoke(T0 arg0) => InvokePersistent(new object[] { arg0 });
     }
 }
 
@@ -168,7 +147,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : Behaviour
     {
-        public bool allowSwitchOff;
     }
 
     public class ScrollRect : Behaviour
