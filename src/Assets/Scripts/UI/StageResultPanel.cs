@@ -44,7 +44,9 @@ public class StageResultPanel : Panel
         targetNumText.gameObject.SetActive(reverse);
         targetNumText.text = "目标：" + stageData.targetNum;
         firstImage.SetActive(first);
-        nextButton.SetActive(success && stageData.id < Constant.MAX_STAGE_ID);
+        // 与关卡列表一致：非普通模式下的关卡不超过普通模式进度
+        bool nextLocked = DataBinder.Instance.stageMode != Constant.STAGE_MODE_NORMAL && stageData.id + 1 > StageSaveData.Instance.GetCurrentStageId(Constant.STAGE_MODE_NORMAL);
+        nextButton.SetActive(success && stageData.id < Constant.MAX_STAGE_ID && !nextLocked);
     }
 
     public void HandleRetryButton()
