@@ -207,14 +207,14 @@ namespace UnityEngine
         /// <summary>One fixed step: bodies move by their velocity, then overlaps are compared with the last step's.</summary>
         internal static void Step(float dt)
         {
-            foreach (var c in Player.FindActive(typeof(Rigidbody2D)))
+            // one walk over the scene for both the bodies and the colliders
+            var colliders = new List<Collider2D>();
+            foreach (var c in Player.FindActive(typeof(Component)))
             {
-                var rb = (Rigidbody2D)c;
-                if (rb.velocity == Vector2.zero) continue;
-                rb.transform.position += (Vector3)(rb.velocity * dt);
+                if (c is Rigidbody2D rb && rb.velocity != Vector2.zero) rb.transform.position += (Vector3)(rb.velocity * dt);
+                else if (c is Collider2D collider && collider.enabled) colliders.Add(collider);
             }
 
-            var colliders = ActiveColliders();
             var items = new List<(Collider2D collider, Rigidbody2D body, List<Vector2[]> shape, Rect box)>(colliders.Count);
             foreach (var collider in colliders)
             {
