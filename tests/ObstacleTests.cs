@@ -101,6 +101,18 @@ public class ObstacleTests
     }
 
     [Fact]
+    public void APlacedWallIsPickedUpAndPutBackInPlace()
+    {
+        using var game = StartStageOne();
+        game.Do("GameManager.HandleObstacleButton", "ObstaclePreviewItem[0].HandleClickIcon", "SetObstaclePanel.HandleConfirmButton", "ObstacleStorePanel.HandleClickHide");
+        game.Do("ObstacleView.HandleClick", "SetObstaclePanel.HandleConfirmButton");
+        Assert.DoesNotContain("当前位置无法摆放障碍物", game.Screen());
+        var wall = Player.FindActive(typeof(ObstacleView)).Cast<ObstacleView>().Single();
+        Assert.Same(ObstaclesContainer.Instance.transform, wall.transform.parent);
+        Assert.False(wall.obstacleCollider.enabled);
+    }
+
+    [Fact]
     public void BigWhiteWallsAreEditedWithinTheirLimitsAndKeepTheCountConsistent()
     {
         using var game = StartStageOne();

@@ -87,8 +87,13 @@ public static class GameScene
             p.skillItemPrefab = Asset<SkillItem>("SkillItem");
         });
         FullScreen<ChooseStagePanel>(canvasTransform, p => p.stageItemPrefab = Asset<StageItem>("StageItem"));
-        FullScreen<CommunityInfoPanel>(canvasTransform, p => p.historyPolicyItemPrefab = Asset<HistoryPolicyItem>("HistoryPolicyItem"));
-        FullScreen<HospitalPanel>(canvasTransform, p => p.hospitalItemPrefab = Asset<HospitalInfoItem>("HospitalInfoItem"));
+        CommunityInfoPanel communityInfoPanel = FullScreen<CommunityInfoPanel>(canvasTransform, p => p.historyPolicyItemPrefab = Asset<HistoryPolicyItem>("HistoryPolicyItem"));
+        // 封控、解封的提示文字位于各自按钮中
+        communityInfoPanel.lockdownTipsText.transform.SetParent(communityInfoPanel.lockdownButton.transform, false);
+        communityInfoPanel.unlockdownTipsText.transform.SetParent(communityInfoPanel.unlockdownButton.transform, false);
+        HospitalPanel hospitalPanel = FullScreen<HospitalPanel>(canvasTransform, p => p.hospitalItemPrefab = Asset<HospitalInfoItem>("HospitalInfoItem"));
+        // 剩余建造天数显示在建造进度图中
+        hospitalPanel.buildLeftDayText.transform.SetParent(hospitalPanel.buildCdImage.transform, false);
         FullScreen<BuildHospitalPanel>(canvasTransform, p => p.buildHospitalItemPrefab = Asset<BuildHospitalItem>("BuildHospitalItem"));
         FullScreen<EpidemicInfoPanel>(canvasTransform);
         FullScreen<EpidemicDistributionPanel>(canvasTransform, p => p.distributionItemPrefab = Asset<EpidemicDistributionItem>("EpidemicDistributionItem"));

@@ -107,21 +107,21 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInChildren<T>()
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var result = new List<T>();
-            Collect(this, result);
+            Collect(this, result, includeInactive);
             return result.ToArray();
         }
 
-        private static void Collect<T>(GameObject go, List<T> result)
+        private static void Collect<T>(GameObject go, List<T> result, bool includeInactive)
         {
-            if (!go.activeInHierarchy) return;
+            if (!includeInactive && !go.activeInHierarchy) return;
             foreach (var c in go.components)
             {
                 if (c is T t && !c.destroyed) result.Add(t);
             }
-            foreach (var child in go.transform.children) Collect(child.gameObject, result);
+            foreach (var child in go.transform.children) Collect(child.gameObject, result, includeInactive);
         }
     }
 
@@ -134,7 +134,7 @@ namespace UnityEngine
         public string tag { get => go.tag; set => go.tag = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component

@@ -543,7 +543,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
     private void SwitchColliderForLineObstacle(ObstacleView obstacleView, bool useEdgeCollider)
     {
         // 移除小线段的碰撞器
-        BoxCollider2D[] boxCollider2Ds = obstacleView.GetComponentsInChildren<BoxCollider2D>();
+        BoxCollider2D[] boxCollider2Ds = obstacleView.GetComponentsInChildren<BoxCollider2D>(true);
         if (null != boxCollider2Ds && 0 != boxCollider2Ds.Length)
         {
             foreach (BoxCollider2D boxCollider in boxCollider2Ds)
