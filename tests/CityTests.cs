@@ -54,6 +54,14 @@ public class CityTests
     }
 
     [Fact]
+    public void TheEasiestCityHasNoNegativeAsymptomaticCount()
+    {
+        using var game = new GameSession(seed: 6).SignIn();
+        game.Do("MainMenu.HandleRestartButton", "DifficultyItem[0].HandleChooseDifficulty", "ChooseRolePanel.HandleStartButton");
+        Assert.All(Data.communityDatas, c => Assert.InRange(c.asymptomaticNum, 0, 24));
+    }
+
+    [Fact]
     public void ContinueLoadsTheSavedCityOrSaysThereIsNoSave()
     {
         using (var game = new GameSession().SignIn())
@@ -257,6 +265,22 @@ public class CityDayTests
         Assert.False(DataBinder.Instance.guideMode);
         Assert.Equal(1, GameManager.Instance.ContinueGame() ? GameData.Instance.day : -1);
         Assert.Empty(Player.Errors);
+    }
+
+    [Fact]
+    public void AContactPassesTheInfectionOnceBetweenResidentsOfTwoCommunities()
+    {
+        using var game = CityTests.NewGame();
+        ResidentsPanel.Instance.GenerateResidents(1, 1, 0, 0, 0.5f, 0);
+        ResidentsPanel.Instance.GenerateResidents(2, 1, 0, 0, 0, 0);
+        game.Do("wait 0.02");
+        var residents = Player.FindActive(typeof(ResidentIcon)).Cast<ResidentIcon>().OrderBy(r => r.GetCommunityId()).ToList();
+        residents[1].transform.position = residents[0].transform.position;
+        game.Do("wait 0.02");
+        float reproNum = Data.virusData.GetReproNumInStreamMode();
+        Assert.Equal(0.5f * reproNum, residents[1].GetInfectionRateIncrease(), 5);
+        Assert.Equal(0, residents[0].GetInfectionRateIncrease());
+        Assert.Equal(1, Data.streamNum);
     }
 
     [Fact]

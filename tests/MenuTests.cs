@@ -37,6 +37,21 @@ public class MenuTests
     }
 
     [Fact]
+    public void TheEndedSceneLeavesNoHandlerOnTheDataBinder()
+    {
+        using var game = new GameSession().SignIn();
+        game.Do("MainMenu.HandleRestartButton", "DifficultyItem[0].HandleChooseDifficulty");
+        Player.Reset();
+        foreach (var field in typeof(DataBinder).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+        {
+            if (typeof(System.Delegate).IsAssignableFrom(field.FieldType))
+            {
+                Assert.True(field.GetValue(DataBinder.Instance) == null, field.Name);
+            }
+        }
+    }
+
+    [Fact]
     public void RefusingTheConsentEndsTheProgram()
     {
         using var game = new GameSession();
@@ -101,7 +116,7 @@ public class MenuTests
             logs.Clear();
             game.Do("EditorDebug.HandleDebug3Button");
             Assert.Contains("rows: 1, columns: 2", logs);
-            Assert.Contains(logs, l => l.StartsWith("{\"id\":1,") && l.EndsWith("\"normalNum\":11,\"rampageNum\":0}"));
+            Assert.Contains(logs, l => l.StartsWith("{\"id\":1,") && l.EndsWith("\"normalNum\":11,\"rampageNum\":0,\"microNum\":0}"));
         }
         finally
         {

@@ -160,6 +160,20 @@ public class ObstacleTests
         game.Do("SetObstaclePanel.HandleCancelButton");
         Assert.Equal(40, data.leftBigWhiteNum);
         Assert.Empty(data.bigWhiteObstacleDatas);
+
+        // an end dragged short with fewer than ten left is held to what is left
+        game.Do("GameManager.HandleObstacleButton", "ObstaclePreviewItem[0].HandleClickIcon", "SetObstaclePanel.HandleEditButton");
+        wall = (BigWhiteObstacleData)SetObstaclePanel.Instance.GetSelectedObstacle().obstacleData;
+        head = SetObstaclePanel.Instance.transform.position;
+        game.Do($"mouse {head.x} {head.y}", "SetObstaclePanel.OnBeginDrag", $"mouse {head.x + 200} {head.y}", "SetObstaclePanel.OnDrag");
+        game.Do("SetObstaclePanel.HandleSwitchButton", "SetObstaclePanel.HandleAddNodeButton");
+        tail = SetObstaclePanel.Instance.transform.position;
+        game.Do($"mouse {tail.x} {tail.y}", "SetObstaclePanel.OnBeginDrag", $"mouse {tail.x - 190} {tail.y}", "SetObstaclePanel.OnDrag");
+        game.Do("SetObstaclePanel.HandleSwitchButton");
+        head = SetObstaclePanel.Instance.transform.position;
+        game.Do($"mouse {head.x} {head.y}", "SetObstaclePanel.OnBeginDrag", $"mouse {head.x - 5} {head.y}", "SetObstaclePanel.OnDrag");
+        Assert.Equal(new[] { 2, 38 }, wall.costs);
+        Assert.Equal(10, (wall.GetPoint(1) - wall.GetPoint(0)).magnitude, 1);
         Assert.Empty(Player.Errors);
     }
 

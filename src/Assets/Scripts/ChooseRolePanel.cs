@@ -23,7 +23,7 @@ public class ChooseRolePanel : Panel
         Instance = this;
         DataBinder.Instance.OnSelectedRoleIdChanged += OnSelectedRoleChanged;
     }
-    private void Destroy()
+    private void OnDestroy()
     {
         DataBinder.Instance.OnSelectedRoleIdChanged -= OnSelectedRoleChanged;
     }

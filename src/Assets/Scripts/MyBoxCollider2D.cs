@@ -30,7 +30,7 @@ public class MyBoxCollider2D : MonoBehaviour
 
 		Vector2 temp = new Vector2(rect.width, rect.height);
 		temp.Normalize();
-		verticalNormalThreshold = Mathf.Abs(Vector2.Dot(transform.right, temp));
+		verticalNormalThreshold = Mathf.Abs(Vector2.Dot(Vector2.right, temp));
 	}
 
 	public bool UseVerticalNormal(Vector2 pos)

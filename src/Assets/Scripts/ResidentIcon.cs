@@ -244,7 +244,7 @@ public class ResidentIcon : MonoBehaviour
 			}
 
 			// 计算感染率
-			if (false == stageMode)
+			if (false == stageMode && this.residentId <= otherResidentId)
 			{
 				float reproNum = GameData.Instance.virusData.GetReproNumInStreamMode();
 

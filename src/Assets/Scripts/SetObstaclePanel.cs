@@ -303,8 +303,8 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         else if (length < 50f && length > 0)
         {
             // 没超过最大，但是小于最小长度
-            relativePos *= (50f / length);
-            costBigWhiteNum = Mathf.CeilToInt(50f / 5f);
+            relativePos *= (Mathf.Min(50f, maxLength) / length);
+            costBigWhiteNum = Mathf.CeilToInt(Mathf.Min(50f, maxLength) / 5f);
         }
         else
         {

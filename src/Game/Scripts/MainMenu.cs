@@ -42,7 +42,7 @@ public class MainMenu : MonoBehaviour
         DataBinder.Instance.OnAntiAddictionChecked += OnButtonStateChanged;
     }
 
-    void Ondestroy()
+    void OnDestroy()
     {
         DataBinder.Instance.OnLogin -= OnButtonStateChanged;
         DataBinder.Instance.OnAntiAddictionChecked -= OnButtonStateChanged;

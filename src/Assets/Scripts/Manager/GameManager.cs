@@ -1279,7 +1279,7 @@ public class GameManager : MonoBehaviour
                 gameData.bigWhiteNum = 200;
                 gameData.virusData = new VirusData(1f, 1f);
                 communityNum = UnityEngine.Random.Range(5, 10);
-                minAsymptomaticNum = -1;
+                minAsymptomaticNum = 0;
                 maxAsymptomaticNum = 25;
                 break;
             case 1:

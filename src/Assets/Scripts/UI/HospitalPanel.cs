@@ -28,7 +28,7 @@ public class HospitalPanel : Panel
 		Instance = this;
 	}
 
-	private void Destroy()
+	private void OnDestroy()
 	{
 		DataBinder.Instance.OnBuildHospitalStart -= OnBuildHospitalStart;
 	}

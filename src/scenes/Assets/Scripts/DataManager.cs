@@ -436,7 +436,8 @@ public class CommunityData{
         builder.Append("\"diffY\":").Append(diffY).Append(",");
         builder.Append("\"totalNum\":").Append(totalNum).Append(",");
         builder.Append("\"normalNum\":").Append(stageNormalNum).Append(",");
-        builder.Append("\"rampageNum\":").Append(stageRampageNum).Append("}");
+        builder.Append("\"rampageNum\":").Append(stageRampageNum).Append(",");
+        builder.Append("\"microNum\":").Append(stageMicroNum).Append("}");
         return builder.ToString();
     }
     public void AddPolicyData(CommunityPolicyData policyData){
