@@ -5,9 +5,9 @@ using Xunit;
 
 public class CityTests
 {
-    internal static GameSession NewGame(int difficulty = 0)
+    internal static GameSession NewGame(int difficulty = 0, int seed = 1)
     {
-        var game = new GameSession().SignIn();
+        var game = new GameSession(seed: seed).SignIn();
         game.Do("MainMenu.HandleRestartButton", $"DifficultyItem[{difficulty}].HandleChooseDifficulty", "ChooseRolePanel.HandleStartButton");
         return game;
     }
@@ -56,8 +56,7 @@ public class CityTests
     [Fact]
     public void TheEasiestCityHasNoNegativeAsymptomaticCount()
     {
-        using var game = new GameSession(seed: 6).SignIn();
-        game.Do("MainMenu.HandleRestartButton", "DifficultyItem[0].HandleChooseDifficulty", "ChooseRolePanel.HandleStartButton");
+        using var game = NewGame(seed: 6);
         Assert.All(Data.communityDatas, c => Assert.InRange(c.asymptomaticNum, 0, 24));
     }
 
