@@ -15,24 +15,24 @@ public class StageConfigs
         {
             return;
         }
-        TextAsset ta = Resources.Load<TextAsset>("Configs/stages" + page);
-        StageConfigData[] array = JToken.Parse(ta.text).ToObject<StageConfigData[]>();
-        foreach (StageConfigData stageData in array)
+        TextAsset textAsset = Resources.Load<TextAsset>("Configs/stages" + page);
+        StageConfigData[] stageConfigDatas = JToken.Parse(textAsset.text).ToObject<StageConfigData[]>();
+        foreach (StageConfigData stageConfigData in stageConfigDatas)
         {
-            itemDict.Add(stageData.id, stageData);
+            itemDict.Add(stageConfigData.id, stageConfigData);
         }
         loadedPages.Add(page);
     }
 
     public StageConfigData GetStageConfigData(int stageId) 
     {
-        itemDict.TryGetValue(stageId, out StageConfigData stageData);
-        if (stageData != null)
+        itemDict.TryGetValue(stageId, out StageConfigData stageConfigData);
+        if (stageConfigData != null)
         {
-            return stageData;
+            return stageConfigData;
         }
         LoadStageConfigData(stageId);
-        itemDict.TryGetValue(stageId, out stageData);
-        return stageData;
+        itemDict.TryGetValue(stageId, out stageConfigData);
+        return stageConfigData;
     }
 }

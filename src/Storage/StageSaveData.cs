@@ -28,9 +28,9 @@ public class StageSaveData
     {
         switch (stageMode) 
         {
-            case 1:
+            case Constant.STAGE_MODE_REVERSE:
                 return reverseStageId;
-            case 2:
+            case Constant.STAGE_MODE_SPEED:
                 if (speedStageDict == null) 
                 {
                     return 0;
@@ -46,10 +46,10 @@ public class StageSaveData
     {
         switch (stageMode)
         {
-            case 1:
+            case Constant.STAGE_MODE_REVERSE:
                 reverseStageId = newStageId;
                 break;
-            case 2:
+            case Constant.STAGE_MODE_SPEED:
                 if (speedStageDict == null)
                 {
                     speedStageDict = new Dictionary<int, int>();
@@ -95,13 +95,13 @@ public class StageSaveData
         {
             return GetSpeed();
         }
-        for (int speedId = 2; speedId < 3; speedId++){
+        for (int speedId = 2; speedId < Constant.SPEED_STAGE_MAX_SPEED; speedId++){
             speedStageDict.TryGetValue(speedId, out int stageId);
             if (stageId < maxStageId)
             {
                 return speedId;
             }
         }
-        return 3;
+        return Constant.SPEED_STAGE_MAX_SPEED;
     }
 }

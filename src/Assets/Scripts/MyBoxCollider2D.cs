@@ -28,9 +28,9 @@ public class MyBoxCollider2D : MonoBehaviour
 		boxCollider2D.offset = rect.center;
 		boxCollider2D.size = new Vector2(rect.width, rect.height);
 
-		Vector2 temp = new Vector2(rect.width, rect.height);
-		temp.Normalize();
-		verticalNormalThreshold = Mathf.Abs(Vector2.Dot(Vector2.right, temp));
+		Vector2 diagonal = new Vector2(rect.width, rect.height);
+		diagonal.Normalize();
+		verticalNormalThreshold = Mathf.Abs(Vector2.Dot(Vector2.right, diagonal));
 	}
 
 	public bool UseVerticalNormal(Vector2 pos)
@@ -56,6 +56,6 @@ public class MyBoxCollider2D : MonoBehaviour
 	{
 		weak = true;
 
-		gameObject.layer = LayerMask.NameToLayer("weakobstacle");
+		gameObject.layer = LayerMask.NameToLayer(Constant.LAYER_WEAKOBSTACLE);
 	}
 }

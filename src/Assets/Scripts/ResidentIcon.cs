@@ -62,7 +62,7 @@ public class ResidentIcon : MonoBehaviour
 	{
 		this.communityId = communityId;
 		this.residentId = residentId;
-		this.rampage = rType == 1;
+		this.rampage = rType == Constant.R_TYPE_FLASH;
 		this.initInfectionRate = this.infectionRate = infectionRate;
 		this.stageMode = stageMode;
 		this.speedRatio = speedRatio;
@@ -70,7 +70,7 @@ public class ResidentIcon : MonoBehaviour
 		if (stageMode)
 		{
 			int scommunityId = (communityId - 1) % Constant.COMMUNITY_COLORS.Length + 1;
-			if(rType == 2)
+			if(rType == Constant.R_TYPE_MICRO)
             {
 				iconImage.sprite = Resources.Load<Sprite>("Icon/rs" + scommunityId);
 			}
@@ -169,9 +169,9 @@ public class ResidentIcon : MonoBehaviour
 
 		switch (collider.gameObject.tag)
 		{
-			case "horizontalObstacle":
-			case "verticalObstacle":
-			case "obstacle":
+			case Constant.TAG_HORIZONTAL_OBSTACLE:
+			case Constant.TAG_VERTICAL_OBSTACLE:
+			case Constant.TAG_OBSTACLE:
 				collisionColliders.Remove(collider);
 
 				if (collisionColliders.Count == 0)
@@ -186,15 +186,15 @@ public class ResidentIcon : MonoBehaviour
 	{
 		switch (tag)
 		{
-			case "horizontalObstacle":
-			case "verticalObstacle":
-			case "obstacle":
+			case Constant.TAG_HORIZONTAL_OBSTACLE:
+			case Constant.TAG_VERTICAL_OBSTACLE:
+			case Constant.TAG_OBSTACLE:
 				collisionColliders.Add(collider);
 
 				Vector2 newDir = Vector2.zero;
-				foreach (Collider2D collider1 in collisionColliders)
+				foreach (Collider2D collisionCollider in collisionColliders)
 				{
-					ColliderDistance2D cd = cl.Distance(collider1);
+					ColliderDistance2D cd = cl.Distance(collisionCollider);
 					newDir -= cd.normal;
 				}
 				newDir.Normalize();
@@ -219,7 +219,7 @@ public class ResidentIcon : MonoBehaviour
 	{
 		GameObject go = collider.gameObject;
 
-		if (go.tag == "resident")
+		if (go.tag == Constant.TAG_RESIDENT)
 		{
 			if (false == started)
 			{
@@ -284,22 +284,22 @@ public class ResidentIcon : MonoBehaviour
 
 		switch (go.tag)
 		{
-			case "horizontalObstacle":
+			case Constant.TAG_HORIZONTAL_OBSTACLE:
 				useVerticalAxis = true;
 				break;
-			case "verticalObstacle":
+			case Constant.TAG_VERTICAL_OBSTACLE:
 				useVerticalAxis = false;
 				break;
-			case "obstacle":
+			case Constant.TAG_OBSTACLE:
 				if (PhysicsConfig.fastCollision)
 				{
-					Vector2 temp = (Vector2)(this.transform.position - go.transform.position);
-					temp.Normalize();
+					Vector2 newDir = (Vector2)(this.transform.position - go.transform.position);
+					newDir.Normalize();
 
 					float mag = velocity.magnitude;
-					temp *= mag;
+					newDir *= mag;
 
-					this.rb.velocity = temp;
+					this.rb.velocity = newDir;
 					nextUpdateTimer = updateCd;
 
 					return;

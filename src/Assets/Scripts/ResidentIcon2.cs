@@ -6,7 +6,7 @@ public class ResidentIcon2: MonoBehaviour
 
 	public void Init(int communityId, int residentId, int rType, float infectionRate, float speedRatio)
     {
-		string layerName = rType == 1 ? "resident2r" : "resident2";
+		string layerName = rType == Constant.R_TYPE_FLASH ? Constant.LAYER_RESIDENT2R : Constant.LAYER_RESIDENT2;
 		gameObject.layer = LayerMask.NameToLayer(layerName);
 
 		residentIcon.Init(communityId, residentId, rType , infectionRate, false, speedRatio);

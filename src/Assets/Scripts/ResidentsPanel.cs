@@ -37,8 +37,8 @@ public class ResidentsPanel : MonoBehaviour
     {
         Instance = this;
 
-        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("resident"), LayerMask.NameToLayer("obstacle"), PhysicsConfig.useNativeCollision);
-        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("resident"), LayerMask.NameToLayer("weakobstacle"), PhysicsConfig.useNativeCollision);
+        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer(Constant.LAYER_RESIDENT), LayerMask.NameToLayer(Constant.LAYER_OBSTACLE), PhysicsConfig.useNativeCollision);
+        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer(Constant.LAYER_RESIDENT), LayerMask.NameToLayer(Constant.LAYER_WEAKOBSTACLE), PhysicsConfig.useNativeCollision);
 
         DataBinder.Instance.OnOperationModeChanged2 += OnOperationModeChanged;
     }
@@ -136,17 +136,17 @@ public class ResidentsPanel : MonoBehaviour
         Vector2 communityStateLocalPos = communityTransform.GetComponent<CommunityIcon>().GetStateCenterLocalPos();
         Vector2 startLocalPos = communityLocalPos + communityStateLocalPos;
 
-        bool isStageMode = DataBinder.Instance.GameMode == 1;
-        float streamRate = isStageMode && DataBinder.Instance.stageMode == 2 ? StageData.Instance.speed : 1;
+        bool isStageMode = DataBinder.Instance.GameMode == Constant.GAME_MODE_STAGE;
+        float streamRate = isStageMode && DataBinder.Instance.stageMode == Constant.STAGE_MODE_SPEED ? StageData.Instance.speed : 1;
 
         for (int i = 0; i < num; i++)
         {
-            int rType = 0; // {0:nml,1:rmp,2:mcr}
+            int rType = Constant.R_TYPE_NORMAL; // {0:nml,1:rmp,2:mcr}
             float tempAsyNum = 0;
 
             if (rampageNum > 0)
             {
-                rType = 1;
+                rType = Constant.R_TYPE_FLASH;
                 rampageNum--;
 
                 if (asymptomaticRampageNum > 1)
@@ -166,7 +166,7 @@ public class ResidentsPanel : MonoBehaviour
             {
                 if (microNum > 0)
                 {
-                    rType = 2;
+                    rType = Constant.R_TYPE_MICRO;
                     microNum--;
                 }
 
@@ -185,7 +185,7 @@ public class ResidentsPanel : MonoBehaviour
             GameObject resident;
             if (isStageMode)
             {
-                resident = Instantiate(rType == 2 ? stageMicroResidentPrefab : stageResidentPrefab, transform);
+                resident = Instantiate(rType == Constant.R_TYPE_MICRO ? stageMicroResidentPrefab : stageResidentPrefab, transform);
                 StageResidentIcon residentIcon = resident.GetComponent<StageResidentIcon>();
                 residentIcon.Init(communityId, this.nextResidentId++, rType, streamRate);
                 residentIcon.StartMove();
@@ -221,9 +221,9 @@ public class ResidentsPanel : MonoBehaviour
     public void Stop()
     {
         // 遍歷停止孩子節點
-        bool isStageMode = DataBinder.Instance.GameMode == 1;
+        bool isStageMode = DataBinder.Instance.GameMode == Constant.GAME_MODE_STAGE;
         CommonGameData gameData = DataBinder.Instance.gameData;
-        float totaStreamInfectionRateIncrease = 0;
+        float totalStreamInfectionRateIncrease = 0;
         float totalStreamInfectionRate = 0;
 
         for (int i = 0; i < transform.childCount; i++)
@@ -250,15 +250,15 @@ public class ResidentsPanel : MonoBehaviour
             if (rateIncrease > 0)
             {
                 gameData.GetCommunityData(residentIcon.GetCommunityId()).streamModeInfectionRatio += rateIncrease;
-                totaStreamInfectionRateIncrease += rateIncrease;
+                totalStreamInfectionRateIncrease += rateIncrease;
             }
         }
 
-        var rateMax = totalStreamInfectionRate * 4;
+        var rateMax = totalStreamInfectionRate * Constant.STREAM_MODE_MAX_RELATIVE_RATIO;
         var rate = 1f;
-        if (totaStreamInfectionRateIncrease > rateMax)
+        if (totalStreamInfectionRateIncrease > rateMax)
         {
-            rate = rateMax / totaStreamInfectionRateIncrease;
+            rate = rateMax / totalStreamInfectionRateIncrease;
             foreach (var communityData in gameData.communityDatas)
             {
                 communityData.streamModeInfectionRatio *= rate;
@@ -268,7 +268,7 @@ public class ResidentsPanel : MonoBehaviour
 
     private void OnOperationModeChanged(int oldValue, int value)
     {
-        if (oldValue == 2 && value != 2)
+        if (oldValue == Constant.OPERATION_MODE_STREAM && value != Constant.OPERATION_MODE_STREAM)
         {
             this.ClearResidents();
         }

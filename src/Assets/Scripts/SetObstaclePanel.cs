@@ -50,7 +50,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
     {
         base.Init();
         Instance = this;
-        LayerMask mask = LayerMask.GetMask("community", "resident", "obstacle", "weakobstacle");
+        LayerMask mask = LayerMask.GetMask(Constant.LAYER_COMMUNITY, Constant.LAYER_RESIDENT, Constant.LAYER_OBSTACLE, Constant.LAYER_WEAKOBSTACLE);
         contactFilter2D = new ContactFilter2D();
         contactFilter2D.SetLayerMask(mask);
     }
@@ -71,10 +71,10 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         ObstacleView obstacleView;
         switch (obstacleData.type)
         {
-            case 1:
+            case Constant.OBSTACLE_TYPE_BOX:
                 obstacleView = GenerateBoxObstacle(obstacleData as BoxObstacleData);
                 break;
-            case 2:
+            case Constant.OBSTACLE_TYPE_BIGWHITE:
                 obstacleView = GenerateBigWhiteObstacle(obstacleData as LineObstacleData);
                 break;
             default:
@@ -104,7 +104,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
             topRotatePanel.rotation = rotation;
         }
         int type = obstacle.obstacleData.type;
-        if (type == 0 || type == 2)
+        if (type == Constant.OBSTACLE_TYPE_LINE || type == Constant.OBSTACLE_TYPE_BIGWHITE)
         {
             SwitchColliderForLineObstacle(obstacle, true);
         }
@@ -115,14 +115,14 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
     protected override void AfterShow(params object[] args)
     {
         base.AfterShow(args);
-        DataBinder.Instance.OperationMode = 1;
+        DataBinder.Instance.OperationMode = Constant.OPERATION_MODE_SET_OBSTACLE;
         if (null == obstacle)
         {
             return;
         }
         // 默认一般摆放模式
         editMode = false;
-        if (obstacle.obstacleData.type == 2)
+        if (obstacle.obstacleData.type == Constant.OBSTACLE_TYPE_BIGWHITE)
         {
             editFirst = true;
         }
@@ -134,7 +134,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
     {
         base.Clear();
         ClearObstacle();
-        DataBinder.Instance.OperationMode = 0;
+        DataBinder.Instance.OperationMode = Constant.OPERATION_MODE_NORMAL;
     }
 
     // 清除障碍物节点
@@ -160,8 +160,8 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         rectTrans.sizeDelta = new Vector2(boxObstacleData.width, boxObstacleData.height);
         BoxCollider2D boxCollider = boxObject.AddComponent<BoxCollider2D>();
         boxObject.AddComponent<MyBoxCollider2D>();
-        boxObject.tag = "obstacle";
-        boxObject.layer = LayerMask.NameToLayer("obstacle");
+        boxObject.tag = Constant.TAG_OBSTACLE;
+        boxObject.layer = LayerMask.NameToLayer(Constant.LAYER_OBSTACLE);
         // 配置节点组件
         ObstacleView obstacleView = obstacleObject.GetComponent<ObstacleView>();
         obstacleView.obstacleCollider = boxCollider;
@@ -196,8 +196,8 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
             BoxCollider2D lineCollider = lineObject.AddComponent<BoxCollider2D>();
             lineCollider.enabled = false;
             lineObject.AddComponent<MyBoxCollider2D>();
-            lineObject.tag = "obstacle";
-            lineObject.layer = LayerMask.NameToLayer("obstacle");
+            lineObject.tag = Constant.TAG_OBSTACLE;
+            lineObject.layer = LayerMask.NameToLayer(Constant.LAYER_OBSTACLE);
             // 生成碰撞检测
             lastPos += (Vector2)(Quaternion.AngleAxis(saveableLine.y, Vector3.forward) * new Vector3(saveableLine.x, 0));
             points.Add(lastPos);
@@ -220,11 +220,11 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         Vector2 startPos,
         Vector2 endPos,
         float height,
-        bool AddFront)
+        bool addFront)
     {
         GameObject lineObject = Instantiate(bigWhiteObstaclePrefab, parentTransform);
         lineObject.GetComponent<BigWhiteObstacle>()
-            .UpdateData(DataBinder.Instance.gameMode == 1);
+            .UpdateData(DataBinder.Instance.gameMode == Constant.GAME_MODE_STAGE);
         RectTransform lineRectTransform = lineObject.GetComponent<RectTransform>();
         lineRectTransform.pivot = Vector2.up * 0.5f;
         lineRectTransform.localPosition = startPos;
@@ -235,8 +235,8 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         BoxCollider2D lineCollider = lineObject.AddComponent<BoxCollider2D>();
         lineCollider.enabled = false;
         lineObject.AddComponent<MyBoxCollider2D>().SetAsWeakObstacle();
-        lineObject.tag = "obstacle";
-        if (AddFront)
+        lineObject.tag = Constant.TAG_OBSTACLE;
+        if (addFront)
         {
             lineRectTransform.SetAsFirstSibling();
         }
@@ -292,7 +292,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
     // 调整长度以适应人墙的长度限制
     private Vector2 AdjustLengthForBigWhite(Vector2 relativePos, int leftBigWhiteNum, out int costBigWhiteNum)
     {
-        float maxLength = leftBigWhiteNum * 5f;
+        float maxLength = leftBigWhiteNum * Constant.PER_BIG_WHITE_OBSTACLE_LENGTH;
         float length = relativePos.magnitude;
         if (length > maxLength)
         {
@@ -300,16 +300,16 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
             relativePos *= (maxLength / length);
             costBigWhiteNum = leftBigWhiteNum;
         }
-        else if (length < 50f && length > 0)
+        else if (length < Constant.BIG_WHITE_OBSTACLE_MIN_LENGTH && length > 0)
         {
             // 没超过最大，但是小于最小长度
-            relativePos *= (Mathf.Min(50f, maxLength) / length);
-            costBigWhiteNum = Mathf.CeilToInt(Mathf.Min(50f, maxLength) / 5f);
+            relativePos *= (Mathf.Min(Constant.BIG_WHITE_OBSTACLE_MIN_LENGTH, maxLength) / length);
+            costBigWhiteNum = Mathf.CeilToInt(Mathf.Min(Constant.BIG_WHITE_OBSTACLE_MIN_LENGTH, maxLength) / Constant.PER_BIG_WHITE_OBSTACLE_LENGTH);
         }
         else
         {
             // 算出需要消耗的大白数量（至少需要一个）
-            costBigWhiteNum = Mathf.CeilToInt(length / 5f);
+            costBigWhiteNum = Mathf.CeilToInt(length / Constant.PER_BIG_WHITE_OBSTACLE_LENGTH);
         }
         return relativePos;
     }
@@ -349,7 +349,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         {
             Vector2 relativePos = correctedPos - lastPos;
             ObstacleData obstacleData = obstacle.obstacleData;
-            if (2 == obstacleData.type)
+            if (Constant.OBSTACLE_TYPE_BIGWHITE == obstacleData.type)
             {
                 // 更新点的位置
                 CommonGameData gameData = DataBinder.Instance.gameData;
@@ -523,7 +523,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         // 解除绑定的位置信息
         obstacleData.pos = null;
         // 如果是人墙，归回大白额度并释放障碍物列表占用
-        if (used && 2 == obstacleData.type)
+        if (used && Constant.OBSTACLE_TYPE_BIGWHITE == obstacleData.type)
         {
             BigWhiteObstacleData bigWhiteObstacleData = obstacleData as BigWhiteObstacleData;
             gameData.leftBigWhiteNum += bigWhiteObstacleData.totalCost;
@@ -566,7 +566,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         CommonGameData gameData = DataBinder.Instance.gameData;
         ObstacleData obstacleData = obstacle.obstacleData;
         int type = obstacleData.type;
-        if (0 == type || 2 == type)
+        if (Constant.OBSTACLE_TYPE_LINE == type || Constant.OBSTACLE_TYPE_BIGWHITE == type)
         {
             // 只有连续型障碍物，才执行碰撞方式在普通物体碰撞边和移动的边碰撞器间切换
             SwitchColliderForLineObstacle(obstacle, false);
@@ -578,7 +578,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         obstacleData.pos = new SaveableVector3(trans.position.x, trans.position.y, trans.eulerAngles.z);
         obstacle = null;
         // 如果是人墙，大白额度实际变成使用了
-        if (false == used && 2 == type)
+        if (false == used && Constant.OBSTACLE_TYPE_BIGWHITE == type)
         {
             BigWhiteObstacleData bigWhiteObstacleData = obstacleData as BigWhiteObstacleData;
             gameData.leftBigWhiteNum -= bigWhiteObstacleData.totalCost;
@@ -597,7 +597,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
     // 进入编辑人墙界面
     public void HandleEditButton()
     {
-        if (2 != obstacle.obstacleData.type)
+        if (Constant.OBSTACLE_TYPE_BIGWHITE != obstacle.obstacleData.type)
         {
             return;
         }
@@ -627,7 +627,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
     public void HandleAddNodeButton()
     {
         ObstacleData obstacleData = obstacle.obstacleData;
-        if (2 != obstacleData.type)
+        if (Constant.OBSTACLE_TYPE_BIGWHITE != obstacleData.type)
         {
             return;
         }
@@ -641,14 +641,14 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         }
         if (leftBigWhiteNum < Constant.GetMinBigWhiteNum())
         {
-            string promptStr = DataBinder.Instance.gameMode == 1 ? "白色障碍物剩余长度不够，无法设置新的障碍物" : "大白数量过少，无法形成新的人墙";
+            string promptStr = DataBinder.Instance.gameMode == Constant.GAME_MODE_STAGE ? Constant.TEXT_BIG_WHITE_NOT_ENOUGH2 : Constant.TEXT_BIG_WHITE_NOT_ENOUGH;
             LightPromptPanel.Instance.Show(promptStr, true);
             return;
         }
         // 增加一段距离的点
         float newLength = 100;
-        newLength = Mathf.Min(newLength, leftBigWhiteNum * 5f);
-        int newCostNum = Mathf.CeilToInt(newLength / 5f);
+        newLength = Mathf.Min(newLength, leftBigWhiteNum * Constant.PER_BIG_WHITE_OBSTACLE_LENGTH);
+        int newCostNum = Mathf.CeilToInt(newLength / Constant.PER_BIG_WHITE_OBSTACLE_LENGTH);
         // 变化大白人数量
         bigWhiteObstacleData.totalCost += newCostNum;
         if (obstacleData.used)
@@ -701,7 +701,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
     public void HandleDeleteNodeButton()
     {
         ObstacleData obstacleData = obstacle.obstacleData;
-        if (2 != obstacleData.type)
+        if (Constant.OBSTACLE_TYPE_BIGWHITE != obstacleData.type)
         {
             return;
         }
@@ -758,7 +758,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
     private void OnEditTargetChanged()
     {
         ObstacleData obstacleData = obstacle.obstacleData;
-        if (2 == obstacleData.type)
+        if (Constant.OBSTACLE_TYPE_BIGWHITE == obstacleData.type)
         {
             Vector2 targetPos;
             LineObstacleData lineObstacleData = obstacleData as LineObstacleData;
@@ -796,7 +796,7 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         }
         else
         {
-            editButton.SetActive(2 == obstacle.obstacleData.type);
+            editButton.SetActive(Constant.OBSTACLE_TYPE_BIGWHITE == obstacle.obstacleData.type);
             confirmButton.SetActive(true);
             cancelButton.SetActive(true);
             rotateButton.SetActive(true);

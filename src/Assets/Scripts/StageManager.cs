@@ -20,18 +20,18 @@ public class StageManager : MonoBehaviour
         {
             stageSaveData = new StageSaveData();
             stageSaveData.speed = 2;
-            stageSaveData.speedMaxStageId = 20;
-            stageSaveData.speedMaxSpeedId = 3;
+            stageSaveData.speedMaxStageId = Constant.MAX_STAGE_ID;
+            stageSaveData.speedMaxSpeedId = Constant.SPEED_STAGE_MAX_SPEED;
         }
-        else if (20 != stageSaveData.speedMaxStageId || 3 != stageSaveData.speedMaxSpeedId)
+        else if (Constant.MAX_STAGE_ID != stageSaveData.speedMaxStageId || Constant.SPEED_STAGE_MAX_SPEED != stageSaveData.speedMaxSpeedId)
         {
-            stageSaveData.speed = stageSaveData.GetMaxSpeed(20);
-            stageSaveData.speedMaxStageId = 20;
-            stageSaveData.speedMaxSpeedId = 3;
+            stageSaveData.speed = stageSaveData.GetMaxSpeed(Constant.MAX_STAGE_ID);
+            stageSaveData.speedMaxStageId = Constant.MAX_STAGE_ID;
+            stageSaveData.speedMaxSpeedId = Constant.SPEED_STAGE_MAX_SPEED;
         }
         
         int currentStageId = stageSaveData.stageId + 1;
-        currentStageId = Mathf.Min(currentStageId, 20);
+        currentStageId = Mathf.Min(currentStageId, Constant.MAX_STAGE_ID);
 
         StageConfigs.Instance.GetStageConfigData(currentStageId);
         StageSaveData.Instance = stageSaveData;
@@ -44,7 +44,7 @@ public class StageManager : MonoBehaviour
         var stageData = StageData.Instance;
         stageData.streamNum = 0;
 
-        DataBinder.Instance.OperationMode = 2;
+        DataBinder.Instance.OperationMode = Constant.OPERATION_MODE_STREAM;
 
         StreamModeUI.Instance.Reset();
 
@@ -64,20 +64,20 @@ public class StageManager : MonoBehaviour
     public void RestartStage()
     {
         ResidentsPanel.Instance.Clear();
-        DataBinder.Instance.OperationMode = 0;
+        DataBinder.Instance.OperationMode = Constant.OPERATION_MODE_NORMAL;
     }
 
     private ObstacleData GenerateFromConfigData(ObstacleConfigData obstacleConfigData)
     {
         switch(obstacleConfigData.type)
         {
-            case 0:
+            case Constant.OBSTACLE_TYPE_LINE:
                 LineObstacleData lineObstacleData = new LineObstacleData();
                 lineObstacleData.type = obstacleConfigData.type;
                 lineObstacleData.height = obstacleConfigData.height;
                 lineObstacleData.rawPoints = new List<SaveableVector2>(obstacleConfigData.points);
                 return lineObstacleData;
-            case 1:
+            case Constant.OBSTACLE_TYPE_BOX:
                 BoxObstacleData boxObstacleData = new BoxObstacleData();
                 boxObstacleData.type = obstacleConfigData.type;
                 boxObstacleData.width = obstacleConfigData.width;
@@ -141,9 +141,9 @@ public class StageManager : MonoBehaviour
         var obstacleDatas = new LinkedList<ObstacleData>();
         if(null != obstacleConfigDatas && obstacleConfigDatas.Count > 0)
         {
-            foreach(var p in obstacleConfigDatas)
+            foreach(var obstacleConfigData in obstacleConfigDatas)
             {
-                ObstacleData obstacleData = GenerateFromConfigData(p);
+                ObstacleData obstacleData = GenerateFromConfigData(obstacleConfigData);
                 if(null != obstacleData)
                 {
                     obstacleDatas.AddLast(obstacleData);
@@ -172,8 +172,8 @@ public class StageManager : MonoBehaviour
         ObstaclesContainer.Instance.Clear();
 
         DataBinder.Instance.StageData = stageData;
-        DataBinder.Instance.GameMode = 1;
-        DataBinder.Instance.OperationMode = 0;
+        DataBinder.Instance.GameMode = Constant.GAME_MODE_STAGE;
+        DataBinder.Instance.OperationMode = Constant.OPERATION_MODE_NORMAL;
 
         CommunitiesPanel.Instance.Init(rows, columns, communityDatas);
         
@@ -212,17 +212,17 @@ public class StageManager : MonoBehaviour
         }
         
         var stageMode = DataBinder.Instance.stageMode;
-        if(1 == stageMode)
+        if(Constant.STAGE_MODE_REVERSE == stageMode)
         {
-            result = stageData.streamNum >= stageData.targetNum ? 1 : 2;
+            result = stageData.streamNum >= stageData.targetNum ? Constant.STAGE_RESULT_SUCCESS : Constant.STAGE_RESULT_FAIL;
         }
         else
         {
-            result = stageData.streamNum <= 0 ? 1 : 2;
+            result = stageData.streamNum <= 0 ? Constant.STAGE_RESULT_SUCCESS : Constant.STAGE_RESULT_FAIL;
         }
 
         var first = false;
-        if(result == 1)
+        if(result == Constant.STAGE_RESULT_SUCCESS)
         {
             int currentStageId = stageSaveData.GetCurrentStageId(stageMode);
             if(stageData.id > currentStageId)
@@ -231,7 +231,7 @@ public class StageManager : MonoBehaviour
 
                 stageSaveData.SetCurrentStageId(stageMode, stageData.id);
                 needSave = true;
-                if(2 == stageMode && stageData.id >= 20 && stageSaveData.GetSpeed() < 3)
+                if(Constant.STAGE_MODE_SPEED == stageMode && stageData.id >= Constant.MAX_STAGE_ID && stageSaveData.GetSpeed() < Constant.SPEED_STAGE_MAX_SPEED)
                 {
                     stageSaveData.speed++;
                 }
@@ -252,7 +252,7 @@ public class StageManager : MonoBehaviour
     public void HandleWatchAd(System.Action successCallback)
     {
         string dialogContent;
-        if(StageSaveData.Instance.GetAdObstacleCount() >= 1)
+        if(StageSaveData.Instance.GetAdObstacleCount() >= Constant.AD_OBSTACLE_LIMIT)
         {
             dialogContent = "当前关卡可使用的额外障碍物数量达到上限，继续观看广告将替换之前获得的障碍物，是否确定要播放广告？";
         }
@@ -298,7 +298,7 @@ public class StageManager : MonoBehaviour
         stageData.AddObstacleData(obstacleData, true);
         // 只最多保存1个，多余的删除
         var adObstacleDatas = stageSaveData.adObstacleDatas;
-        while(adObstacleDatas.Count > 1)
+        while(adObstacleDatas.Count > Constant.AD_OBSTACLE_LIMIT)
         {
             var unusedAdObstacleData = adObstacleDatas.First.Value;
             adObstacleDatas.RemoveFirst();

@@ -85,11 +85,11 @@ public class EpidemicInfoPanel : Fenlenia.UI.Panel
 
         if (DataBinder.Instance.guideMode)
         {
-            tipsText.text = "点击空白区域继续";
+            tipsText.text = Constant.TEXT_CLICK_BLANK_CONTINUE;
         }
         else
         {
-            tipsText.text = "点击空白区域关闭";
+            tipsText.text = Constant.TEXT_CLICK_BLANK_HIDE;
         }
     }
 

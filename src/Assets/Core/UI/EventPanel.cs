@@ -38,7 +38,7 @@ public class EventPanel : Fenlenia.UI.Panel
 
         switch (eventData.GetEventType())
         {
-            case 1:
+            case EventData.TYPE_CHOOSE_2:
                 confirmButton.gameObject.SetActive(false);
                 choose1Button.gameObject.SetActive(true);
                 choose1Button.interactable = true;
@@ -49,7 +49,7 @@ public class EventPanel : Fenlenia.UI.Panel
                 choose3Button.gameObject.SetActive(false);
                 tipsText.SetActive(false);
                 break;
-            case 2:
+            case EventData.TYPE_CHOOSE_3:
                 confirmButton.gameObject.SetActive(false);
                 choose1Button.gameObject.SetActive(true);
                 choose1Button.interactable = true;
@@ -81,7 +81,7 @@ public class EventPanel : Fenlenia.UI.Panel
 
     public void HandleChoose1Button()
     {
-        var success = eventData.ProcessOption(GameData.Instance, 1);
+        var success = eventData.ProcessOption(GameData.Instance, EventData.OPTION_1);
         if (!success)
         {
             choose1Button.interactable = false;
@@ -95,7 +95,7 @@ public class EventPanel : Fenlenia.UI.Panel
 
     public void HandleChoose2Button()
     {
-        var success = eventData.ProcessOption(GameData.Instance, 2);
+        var success = eventData.ProcessOption(GameData.Instance, EventData.OPTION_2);
         if (!success)
         {
             choose2Button.interactable = false;
@@ -109,7 +109,7 @@ public class EventPanel : Fenlenia.UI.Panel
 
     public void HandleChoose3Button()
     {
-        var success = eventData.ProcessOption(GameData.Instance, 3);
+        var success = eventData.ProcessOption(GameData.Instance, EventData.OPTION_3);
         if (!success)
         {
             choose3Button.interactable = false;
@@ -123,7 +123,7 @@ public class EventPanel : Fenlenia.UI.Panel
 
     public void HandleClickHide()
     {
-        if (eventData.GetEventType() != 0)
+        if (eventData.GetEventType() != EventData.TYPE_CONFIRM)
         {
             return;
         }

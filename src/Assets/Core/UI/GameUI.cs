@@ -198,12 +198,12 @@ public class GameUI : MonoBehaviour
     {
         switch (speed)
         {
-            case 1:
+            case Constant.SPEED_FIVE_DAY:
                 nextDayIcon.SetActive(false);
                 fiveDayIcon.SetActive(true);
                 tenDayIcon.SetActive(false);
                 break;
-            case 2:
+            case Constant.SPEED_TEN_DAY:
                 nextDayIcon.SetActive(false);
                 fiveDayIcon.SetActive(false);
                 tenDayIcon.SetActive(true);
@@ -218,17 +218,17 @@ public class GameUI : MonoBehaviour
 
     public void HandleSpeedButton()
     {
-        var newSpeed = 0;
+        var newSpeed = Constant.SPEED_NEXT_DAY;
         switch (DataBinder.Instance.Speed)
         {
-            case 1:
-                newSpeed = 2;
+            case Constant.SPEED_FIVE_DAY:
+                newSpeed = Constant.SPEED_TEN_DAY;
                 break;
-            case 2:
-                newSpeed = 0;
+            case Constant.SPEED_TEN_DAY:
+                newSpeed = Constant.SPEED_NEXT_DAY;
                 break;
             default:
-                newSpeed = 1;
+                newSpeed = Constant.SPEED_FIVE_DAY;
                 break;
         }
         DataBinder.Instance.Speed = newSpeed;
@@ -336,7 +336,7 @@ public class GameUI : MonoBehaviour
 
     private void UpdateObstacleTips()
     {
-        if (DataBinder.Instance.GameMode != 0)
+        if (DataBinder.Instance.GameMode != Constant.GAME_MODE_NORMAL)
         {
             return;
         }
@@ -374,7 +374,7 @@ public class GameUI : MonoBehaviour
 
     public void HandleHomeButton()
     {
-        DialogPanel.Instance.Confirm("是否确定返回主菜单？", (buttonType) =>
+        DialogPanel.Instance.Confirm(Constant.TEXT_BACK_HOME_CONFIRM, (buttonType) =>
         {
             if (buttonType == DialogPanel.ButtonType.CONFIRM)
             {
@@ -385,7 +385,7 @@ public class GameUI : MonoBehaviour
 
     public void HandleAddMoneyButton()
     {
-        var rewardMoney = 1000;
+        var rewardMoney = Constant.AD_MONEY_REWARD;
         DialogPanel.Instance.Confirm(string.Format("完整观看一次广告可获得<color=#008B45>{0}万资金</color>奖励，是否确定要播放广告？", rewardMoney.ToString("N0")), (buttonType) =>
         {
             if (buttonType == DialogPanel.ButtonType.CONFIRM)
@@ -404,11 +404,11 @@ public class GameUI : MonoBehaviour
         if (success)
         {
             var gameData = GameData.Instance;
-            var money = gameData.money + 1000;
-            money = Mathf.Min(money, 999999999);
+            var money = gameData.money + Constant.AD_MONEY_REWARD;
+            money = Mathf.Min(money, Constant.MONEY_LIMIT);
             gameData.money = money;
             DataBinder.Instance.Money = money;
-            LightPromptPanel.Instance.Show($"资金+{1000.ToString("N0")}万", true, true);
+            LightPromptPanel.Instance.Show($"资金+{Constant.AD_MONEY_REWARD.ToString("N0")}万", true, true);
         }
     }
 
@@ -418,12 +418,12 @@ public class GameUI : MonoBehaviour
         var operationMode = DataBinder.Instance.OperationMode;
         switch (operationMode)
         {
-            case 1:
-            case 2:
+            case Constant.OPERATION_MODE_SET_OBSTACLE:
+            case Constant.OPERATION_MODE_STREAM:
                 gameObject.SetActive(false);
                 break;
             default:
-                gameObject.SetActive(gameMode == 0);
+                gameObject.SetActive(gameMode == Constant.GAME_MODE_NORMAL);
                 break;
         }
     }

@@ -16,7 +16,7 @@ public class GameManager : MonoBehaviour
 
         var binder = DataBinder.Instance;
         binder.OnContinueGuide += OnContinueGuide;
-        binder.debug = PlayerPrefs.GetInt("Debug", 0) == 1;
+        binder.debug = PlayerPrefs.GetInt(Constant.KEY_DEBUG, 0) == 1;
     }
 
     void OnDestroy()
@@ -32,16 +32,16 @@ public class GameManager : MonoBehaviour
         string key;
         string tip;
         int addDays;
-        if (speed == 1) {
-            key = "Confirm/FastForward";
-            tip = string.Format("是否确定快进到{0}天后？将清除设置的障碍物并跳过人群流动模拟", "五");
+        if (speed == Constant.SPEED_FIVE_DAY) {
+            key = Constant.CONFIRM_KEY_FAST_FORWARD;
+            tip = string.Format(Constant.TEXT_FAST_FORWARD_CONFIRM, "五");
             addDays = 5;
-        } else if (speed == 2) {
-            key = "Confirm/FastForward";
-            tip = string.Format("是否确定快进到{0}天后？将清除设置的障碍物并跳过人群流动模拟", "十");
+        } else if (speed == Constant.SPEED_TEN_DAY) {
+            key = Constant.CONFIRM_KEY_FAST_FORWARD;
+            tip = string.Format(Constant.TEXT_FAST_FORWARD_CONFIRM, "十");
             addDays = 10;
         } else {
-            key = "Confirm/NextDay";
+            key = Constant.CONFIRM_KEY_NEXTDAY;
             tip = "是否确定进入第二天？";
             addDays = 1;
         }
@@ -100,7 +100,7 @@ public class GameManager : MonoBehaviour
         }
 
         int susceptibleNum = healthyNum - asymptomaticNum;
-        int infectNum = Mathf.CeilToInt(asymptomaticNum * 4f);
+        int infectNum = Mathf.CeilToInt(asymptomaticNum * Constant.STREAM_MODE_MAX_RELATIVE_RATIO);
         infectNum = Mathf.Min(infectNum, susceptibleNum);
         if (infectNum <= 0) {
             return;
@@ -157,14 +157,14 @@ public class GameManager : MonoBehaviour
             return;
         }
 
-        int iconPerResident = 500;
+        int iconPerResident = Constant.RESIDENT_ICON_PER_VALUE;
         int iconNum = Mathf.CeilToInt(healthyNum * 1f / iconPerResident);
-        if (iconNum > 300) {
-            iconNum = 300;
+        if (iconNum > Constant.RESIDENT_ICON_MAX_NUM) {
+            iconNum = Constant.RESIDENT_ICON_MAX_NUM;
             iconPerResident = Mathf.CeilToInt(healthyNum * 1f / iconNum);
 
-        } else if (iconNum < 100) {
-            iconNum = 100;
+        } else if (iconNum < Constant.RESIDENT_ICON_MIN_NUM) {
+            iconNum = Constant.RESIDENT_ICON_MIN_NUM;
             iconPerResident = Mathf.FloorToInt(healthyNum * 1f / iconNum);
             if (iconPerResident <= 0) {
                 iconPerResident = 1;
@@ -174,7 +174,7 @@ public class GameManager : MonoBehaviour
         gameData.iconPerResident = iconPerResident;
         Debug.Log("iconPerResident: " + iconPerResident);
 
-        DataBinder.Instance.OperationMode = 2;
+        DataBinder.Instance.OperationMode = Constant.OPERATION_MODE_STREAM;
 
         StreamModeUI.Instance.Reset();
 
@@ -273,7 +273,7 @@ public class GameManager : MonoBehaviour
         DataBinder.Instance.LeftMcNum = gameData.leftMcNum;
         gameData.grantAllTimes = 0;
 
-        if (gameData.roleId == 1 && day == 91) {
+        if (gameData.roleId == Constant.ROLE_ID_ZHAOGUOZHONG && day == 91) {
             gameData.virusData.vaccineRate = 0;
         }
 
@@ -283,7 +283,7 @@ public class GameManager : MonoBehaviour
             if (--hospitalData.buildLeftDays <= 0) {
                 gameData.buildingHospitalData = null;
                 EventData eventData = new EventData();
-                eventData.id = 13;
+                eventData.id = EventData.ID_HOSPITAL_DONE;
                 eventData.args = new object[] {hospitalData.buildTotalDays, hospitalData.name};
                 eventData.ProcessEvent(gameData);
                 gameData.AddEventData(eventData);
@@ -291,8 +291,8 @@ public class GameManager : MonoBehaviour
         }
         if (GameData.Instance.day % 90 == 0) {
             EventData eventData = new EventData();
-            eventData.id = 14;
-            eventData.args = new object[] {2000};
+            eventData.id = EventData.ID_TAX_INCOME;
+            eventData.args = new object[] {Constant.EVENT_TAX_INCOME_MONEY};
             eventData.ProcessEvent(gameData);
             gameData.AddEventData(eventData);
         }
@@ -365,7 +365,7 @@ public class GameManager : MonoBehaviour
         gameData.ClearUsedObstacleDatas();
         int obstacleDataCount = gameData.GetObstacleDataCount();
         for (int i = 0; i < totalDays; i++) {
-            if (obstacleDataCount >= 10) {
+            if (obstacleDataCount >= Constant.OBSTACLE_LIMIT) {
                 break;
             }
             var obstacleData = GenerateObstacleData();
@@ -453,8 +453,8 @@ public class GameManager : MonoBehaviour
         communityData.grantGoods = 0;
 
         int grantGoodsDays = communityData.grantGoodsDays;
-        int newMorale = communityData.morale + grantGoodsDays * 10;
-        newMorale = Mathf.Min(newMorale, 100);
+        int newMorale = communityData.morale + grantGoodsDays * Constant.GRANT_COMMUNITY_MORALE_INC;
+        newMorale = Mathf.Min(newMorale, Constant.COMMUNITY_MORALE_LIMIT);
         communityData.morale = newMorale;
 
         communityData.grantGoodsDays = 0;
@@ -483,15 +483,15 @@ public class GameManager : MonoBehaviour
         if (communityData.lockState == CommunityData.LockState.LOCKED) { //居家隔离的小区
             ProcessCommunityGrantGoods(gameData, communityData); //需要先将物资给小区
 
-            int moraleDecrease = gameData.roleId == 2 ?
-                1 : 5;
+            int moraleDecrease = gameData.roleId == Constant.ROLE_ID_WANGMO ?
+                Constant.PRECISE_COMMUNITY_MORALE_DAY_DEC : Constant.LOCKDOWN_COMMUNITY_MORALE_DAY_DEC;
             int newMorale = communityData.morale - moraleDecrease;
 
             int needGoodsNum = communityData.totalNum - communityData.deadNum; //一人一天一份物资
             int leftGoodsNum = communityData.goods - needGoodsNum;
             if (leftGoodsNum < 0) {
                 leftGoodsNum = 0;
-                newMorale -= 20;
+                newMorale -= Constant.GOODS_SHORTAGE_COMMUNITY_MORALE_DAY_DEC;
             }
 
             if (newMorale < 0) {
@@ -505,20 +505,20 @@ public class GameManager : MonoBehaviour
 
         } else if (communityData.lockState == CommunityData.LockState.UNLOCKED) { //非居家隔离的小区
             int maxGoodsNum = communityData.totalNum - communityData.deadNum;
-            int maxGoodsBonus = maxGoodsNum * 5;
+            int maxGoodsBonus = maxGoodsNum * Constant.COMMUNITY_GOODS_RATIO_NATURAL_LIMIT;
             int goods = communityData.goods;
 
             if (goods < maxGoodsBonus) {
-                goods = Mathf.Min(goods + maxGoodsNum * 3, maxGoodsBonus);
+                goods = Mathf.Min(goods + maxGoodsNum * Constant.COMMUNITY_GOODS_RATIO_DAY_INC, maxGoodsBonus);
             }
             communityData.goods = goods;
 
-            int moraleAdd = 5;
+            int moraleAdd = Constant.COMMUNITY_MORALE_DAY_INC;
             if (lockState == CommunityData.LockState.UNLOCKING) {
-                moraleAdd += 10;
+                moraleAdd += Constant.UNLOCKDOWN_COMMUNITY_MORALE_INC;
             }
             int morale = communityData.morale + moraleAdd;
-            morale = Mathf.Min(morale, 70);
+            morale = Mathf.Min(morale, Constant.COMMUNITY_MORALE_NATURAL_LIMIT);
             communityData.morale = morale;
 
             ProcessCommunityGrantGoods(gameData, communityData);
@@ -691,7 +691,7 @@ public class GameManager : MonoBehaviour
 
         float streamModeInfectionRatio = communityData.streamModeInfectionRatio;
         communityData.streamModeInfectionRatio = 0;
-        bool moraleRole = gameData.roleId == 2;
+        bool moraleRole = gameData.roleId == Constant.ROLE_ID_WANGMO;
         bool inLockdown = communityData.lockState == CommunityData.LockState.LOCKED;
         var streamInfectNum = Mathf.CeilToInt(streamModeInfectionRatio * gameData.iconPerResident);
         Debug.Log($"{communityData.cname}人流模拟传播：{streamInfectNum}");
@@ -809,11 +809,11 @@ public class GameManager : MonoBehaviour
             }
             int deadNum = epidemicData.deadNum;
             if (deadNum == 0) {
-                result = 1;
+                result = Constant.RESULT_PERFECT_VICTORY;
             } else if (deadNum * 1f / epidemicData.accumulatePositiveNum < 0.5f) {
-                result = 2;
+                result = Constant.RESULT_VICTORY;
             } else {
-                result = 3;
+                result = Constant.RESULT_BITTER_VICTORY;
             }
 
         } else {
@@ -822,12 +822,12 @@ public class GameManager : MonoBehaviour
             int day = gameData.day;
             if (day < 90) {
                 if (infectedRatio > 0.5f) {
-                    result = 5;
+                    result = Constant.RESULT_LOSE;
                 }
 
             } else if (day >= 180) {
                 if (infectedRatio >= 0.9f && asymptomaticNum * 1f / infectedNum >= 0.9f) {
-                    result = 4;
+                    result = Constant.RESULT_HERD_IMMUNITY;
                 }
             }
         }
@@ -841,7 +841,7 @@ public class GameManager : MonoBehaviour
     public void HandleLockdownAllButton() //全体
     {
         DialogPanel.Instance.ConfirmSkippable("是否下达全体封闭管理政策？（不包括当日已下达解除封闭政策的小区）",
-            "Confirm/AllLockdown", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
+            Constant.CONFIRM_KEY_ALL_LOCKDOWN, "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
         {
             if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                 ProcessLockdownAll();
@@ -870,7 +870,7 @@ public class GameManager : MonoBehaviour
     public void HandleUnlockdownAllButton() //全体
     {
         DialogPanel.Instance.ConfirmSkippable("是否下达全体解除封闭政策？（不包括当日已下达封闭管理政策的小区）",
-            "Confirm/AllUnlockdown", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
+            Constant.CONFIRM_KEY_ALL_UNLOCKDOWN, "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
         {
             if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                 ProcessUnlockdownAll();
@@ -908,7 +908,7 @@ public class GameManager : MonoBehaviour
         }
         if (needMc > gameData.leftMcNum) {
             DialogPanel.Instance.ConfirmSkippable("医护人员不足，无法开展全员核酸检测，是否继续（部分小区将不进行核酸检测）？",
-                "Confirm/PartAcidTest", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
+                Constant.CONFIRM_KEY_PART_ACID_TEST, "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
             {
                 if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                     ProcessAcidTestAll();
@@ -916,7 +916,7 @@ public class GameManager : MonoBehaviour
             });
         } else {
             DialogPanel.Instance.ConfirmSkippable("是否开展全员核酸检测？",
-                "Confirm/AllAcidTest", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
+                Constant.CONFIRM_KEY_ALL_ACID_TEST, "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
             {
                 if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                     ProcessAcidTestAll();
@@ -985,7 +985,7 @@ public class GameManager : MonoBehaviour
             }
             else {
                 DialogPanel.Instance.ConfirmSkippable("是否给<color=#FF8D1A><b>所有小区</b></color>发放一日份的物资？",
-                    "Confirm/AllGrant", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
+                    Constant.CONFIRM_KEY_ALL_GRANT, "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
                     {
                         if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                             ProcessGrantAll(false);
@@ -1019,7 +1019,7 @@ public class GameManager : MonoBehaviour
             }
             else {
                 DialogPanel.Instance.ConfirmSkippable("是否给<color=#FF8D1A><b>所有封闭管理小区</b></color>发放一日份的物资？\n（长按可给所有小区发放）",
-                    "Confirm/AllGrant", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
+                    Constant.CONFIRM_KEY_ALL_GRANT, "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
                 {
                     if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                         ProcessGrantAll(true);
@@ -1080,7 +1080,7 @@ public class GameManager : MonoBehaviour
         int homeNum = epidemicData.GetHomeQuarantineNum() - epidemicData.toQuarantineNum;
         int quarantineCapacity = gameData.GetHospitalLeftCapacity();
         if (homeNum <= 0) {
-            LightPromptPanel.Instance.Show("无居家隔离人群");
+            LightPromptPanel.Instance.Show(Constant.TEXT_NO_HOME_QUARANTINE);
 
         } else if (quarantineCapacity <= 0) {
 
@@ -1094,12 +1094,12 @@ public class GameManager : MonoBehaviour
                         }
                     });
             } else {
-                LightPromptPanel.Instance.Show("所有方舱已满");
+                LightPromptPanel.Instance.Show(Constant.TEXT_NO_HOSPITAL_CAPACITY);
             }
 
         } else if (homeNum <= quarantineCapacity) { //全部隔离
             DialogPanel.Instance.ConfirmSkippable("是否将所有居家隔离的感染者拉去方舱隔离？",
-                "Confirm/AllQuarantine", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
+                Constant.CONFIRM_KEY_ALL_QUARANTINE, "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
                 {
                     if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                         ProcessQuarantineAll();
@@ -1116,7 +1116,7 @@ public class GameManager : MonoBehaviour
 
                         } else if (quarantineCapacity > 0) {
                             DialogPanel.Instance.ConfirmSkippable("无法将所有居家隔离的感染者拉去隔离，是否继续？（部分感染者将保持居家隔离）",
-                                "Confirm/PartQuarantine", "本轮不再提示", (DialogPanel.ButtonType innerButtonType) =>
+                                Constant.CONFIRM_KEY_PART_QUARANTINE, "本轮不再提示", (DialogPanel.ButtonType innerButtonType) =>
                                 {
                                     if (innerButtonType == DialogPanel.ButtonType.CONFIRM) {
                                         ProcessQuarantineAll();
@@ -1126,7 +1126,7 @@ public class GameManager : MonoBehaviour
                     });
             } else {
                 DialogPanel.Instance.ConfirmSkippable("方舱容量不足，无法将所有居家隔离的感染者拉去隔离，是否继续？（部分感染者将保持居家隔离）",
-                    "Confirm/PartQuarantine", "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
+                    Constant.CONFIRM_KEY_PART_QUARANTINE, "本轮不再提示", (DialogPanel.ButtonType buttonType) =>
                 {
                     if (buttonType == DialogPanel.ButtonType.CONFIRM) {
                         ProcessQuarantineAll();
@@ -1243,15 +1243,15 @@ public class GameManager : MonoBehaviour
     {
         var difficulty = DataBinder.Instance.selectedDifficulty;
         var roleId = DataBinder.Instance.SelectedRoleId;
-        PlayerPrefs.DeleteKey("Confirm/NextDay");
-        PlayerPrefs.DeleteKey("Confirm/FastForward");
-        PlayerPrefs.DeleteKey("Confirm/AllLockdown");
-        PlayerPrefs.DeleteKey("Confirm/AllUnlockdown");
-        PlayerPrefs.DeleteKey("Confirm/AllAcidTest");
-        PlayerPrefs.DeleteKey("Confirm/PartAcidTest");
-        PlayerPrefs.DeleteKey("Confirm/AllGrant");
-        PlayerPrefs.DeleteKey("Confirm/AllQuarantine");
-        PlayerPrefs.DeleteKey("Confirm/PartQuarantine");
+        PlayerPrefs.DeleteKey(Constant.CONFIRM_KEY_NEXTDAY);
+        PlayerPrefs.DeleteKey(Constant.CONFIRM_KEY_FAST_FORWARD);
+        PlayerPrefs.DeleteKey(Constant.CONFIRM_KEY_ALL_LOCKDOWN);
+        PlayerPrefs.DeleteKey(Constant.CONFIRM_KEY_ALL_UNLOCKDOWN);
+        PlayerPrefs.DeleteKey(Constant.CONFIRM_KEY_ALL_ACID_TEST);
+        PlayerPrefs.DeleteKey(Constant.CONFIRM_KEY_PART_ACID_TEST);
+        PlayerPrefs.DeleteKey(Constant.CONFIRM_KEY_ALL_GRANT);
+        PlayerPrefs.DeleteKey(Constant.CONFIRM_KEY_ALL_QUARANTINE);
+        PlayerPrefs.DeleteKey(Constant.CONFIRM_KEY_PART_QUARANTINE);
         var gameData = new GameData();
         gameData.difficulty = difficulty;
         gameData.roleId = roleId;
@@ -1272,7 +1272,7 @@ public class GameManager : MonoBehaviour
 
         //初始化
         switch (difficulty) {
-            case 0:
+            case Constant.DIFFICULTY_EASY:
                 gameData.money = 4000;
                 gameData.goods = 1000000;
                 gameData.mcNum = 200;
@@ -1282,7 +1282,7 @@ public class GameManager : MonoBehaviour
                 minAsymptomaticNum = 0;
                 maxAsymptomaticNum = 25;
                 break;
-            case 1:
+            case Constant.DIFFICULTY_HARD:
                 gameData.money = 2000;
                 gameData.goods = 500000;
                 gameData.mcNum = 100;
@@ -1303,7 +1303,7 @@ public class GameManager : MonoBehaviour
                 maxAsymptomaticNum = 100;
                 break;
         }
-        if (roleId == 1) { //疫苗投资
+        if (roleId == Constant.ROLE_ID_ZHAOGUOZHONG) { //疫苗投资
             gameData.virusData.vaccineRate = 0.5f;
         }
         gameData.leftMcNum = gameData.mcNum;
@@ -1330,8 +1330,8 @@ public class GameManager : MonoBehaviour
         ObstaclesContainer.Instance.Clear();
 
         DataBinder.Instance.gameData = gameData;
-        DataBinder.Instance.GameMode = 0;
-        DataBinder.Instance.Speed = 0;
+        DataBinder.Instance.GameMode = Constant.GAME_MODE_NORMAL;
+        DataBinder.Instance.Speed = Constant.SPEED_NEXT_DAY;
         DataBinder.Instance.Day = gameData.day;
         DataBinder.Instance.Money = gameData.money;
         DataBinder.Instance.Goods = gameData.goods;
@@ -1375,8 +1375,8 @@ public class GameManager : MonoBehaviour
                 asymptomaticNum += communityAsymptomaticNum;
                 communityData.asymptomaticNum = communityAsymptomaticNum;
                 communityData.healthyNum = communityTotalNum - communityAsymptomaticNum;
-                communityData.morale = 70;
-                communityData.goods = communityTotalNum * 5;
+                communityData.morale = Constant.INIT_COMMUNITY_MORALE;
+                communityData.goods = communityTotalNum * Constant.INIT_COMMUNITY_GOODS_RATIO;
                 communityData.column = i / rows;
                 communityData.row = i % rows;
 
@@ -1448,36 +1448,36 @@ public class GameManager : MonoBehaviour
 
     void GenerateEventConfigDatas(List<EventConfigData> eventConfigDatas, int difficulty)
     {
-        if (difficulty == 2) {
+        if (difficulty == Constant.DIFFICULTY_DEVIL) {
             GenerateEventConfigData(eventConfigDatas,
-                1, UnityEngine.Random.Range(0, 3),
+                EventData.ID_VIRUS_VARIATION, UnityEngine.Random.Range(0, 3),
                 60, 0.1f);
         }
         GenerateEventConfigData(eventConfigDatas,
-            2, UnityEngine.Random.Range(3, 15),
+            EventData.ID_GOODS_SUPPORT, UnityEngine.Random.Range(3, 15),
             5, 0.3f);
 
         GenerateEventConfigData(eventConfigDatas,
-            3, UnityEngine.Random.Range(1, 10),
+            EventData.ID_MC_SUPPORT, UnityEngine.Random.Range(1, 10),
             5, 0.3f);
         GenerateEventConfigData(eventConfigDatas,
-            5, UnityEngine.Random.Range(0, 10),
+            EventData.ID_GOODS_CORRUPTION, UnityEngine.Random.Range(0, 10),
             3, 0.3f);
         GenerateEventConfigData(eventConfigDatas,
-            6, UnityEngine.Random.Range(0, 10),
+            EventData.ID_ROTTEN_MEAT, UnityEngine.Random.Range(0, 10),
             3, 0.3f);
 
         GenerateEventConfigData(eventConfigDatas,
-            8, -1,
+            EventData.ID_ASK_FOR_GOODS, -1,
             1, 0.3f);
         GenerateEventConfigData(eventConfigDatas,
-            10, -1,
+            EventData.ID_RIOT, -1,
             1, 0.5f);
         GenerateEventConfigData(eventConfigDatas,
-            11, -1,
+            EventData.ID_FLIP_WALL, -1,
             2, 0.3f);
         GenerateEventConfigData(eventConfigDatas,
-            15, -1,
+            EventData.ID_SELL_GOODS, -1,
             1, 0.3f);
     }
 
@@ -1496,11 +1496,11 @@ public class GameManager : MonoBehaviour
 
     void GenerateStarDatas(GameData gameData)
     {
-        GenerateStarData(gameData, 1);
-        GenerateStarData(gameData, 2);
-        GenerateStarData(gameData, 3);
+        GenerateStarData(gameData, StarData.ID_NIUGENTIAN);
+        GenerateStarData(gameData, StarData.ID_CHENYULUOYAN);
+        GenerateStarData(gameData, StarData.ID_LI_TONY);
         if (gameData.HasStar()) {
-            GenerateEventConfigData(gameData.eventConfigDatas, 7,
+            GenerateEventConfigData(gameData.eventConfigDatas, EventData.ID_BUMP_INTO_STAR,
                 UnityEngine.Random.Range(0, 6), 3, 0.3f);
         }
     }
@@ -1517,11 +1517,11 @@ public class GameManager : MonoBehaviour
         starData.communityId = randomCommunityId;
         gameData.AddStarData(starData);
         communityDatas[starData.communityId - 1].AddStarData(starData);
-        if (id == 1) {
-            GenerateEventConfigData(gameData.eventConfigDatas, 4,
+        if (id == StarData.ID_NIUGENTIAN) {
+            GenerateEventConfigData(gameData.eventConfigDatas, EventData.ID_AEROBICS,
                 UnityEngine.Random.Range(0, 2), 10, 0.2f);
-        } else if (id == 3) {
-            GenerateEventConfigData(gameData.eventConfigDatas, 12,
+        } else if (id == StarData.ID_LI_TONY) {
+            GenerateEventConfigData(gameData.eventConfigDatas, EventData.ID_HAIR_CUT,
                 -1, 30, 0.4f);
         }
         Debug.Log("投放明星" + starData.GetName());
@@ -1538,7 +1538,7 @@ public class GameManager : MonoBehaviour
         normalHospitalConfig.money = 1000;
         normalHospitalConfig.time = 2;
         configDatas.Add(normalHospitalConfig);
-        if (difficulty == 0) {
+        if (difficulty == Constant.DIFFICULTY_EASY) {
             for (int i = 0; i < 1; i++) {
                 HospitalData hospitalData = new HospitalData();
                 hospitalData.id = HospitalData.GetNextId();
@@ -1554,7 +1554,7 @@ public class GameManager : MonoBehaviour
         bigHospitalConfig.money = 3000;
         bigHospitalConfig.time = 4;
         configDatas.Add(bigHospitalConfig);
-        if (difficulty == 1) {
+        if (difficulty == Constant.DIFFICULTY_HARD) {
             for (int i = 0; i < 1; i++) {
                 HospitalData hospitalData = new HospitalData();
                 hospitalData.id = HospitalData.GetNextId();
@@ -1570,7 +1570,7 @@ public class GameManager : MonoBehaviour
         superBigHospitalConfig.money = 10000;
         superBigHospitalConfig.time = 7;
         configDatas.Add(superBigHospitalConfig);
-        if (difficulty == 2) {
+        if (difficulty == Constant.DIFFICULTY_DEVIL) {
             for (int i = 0; i < 1; i++) {
                 HospitalData hospitalData = new HospitalData();
                 hospitalData.id = HospitalData.GetNextId();
@@ -1587,11 +1587,11 @@ public class GameManager : MonoBehaviour
     {
         int type = UnityEngine.Random.Range(0, 2);
         switch (type) {
-            case 0:
+            case Constant.OBSTACLE_TYPE_LINE:
                 return GenerateLineObstacleData();
-            case 1:
+            case Constant.OBSTACLE_TYPE_BOX:
                 return GenerateBoxObstacleData();
-            case 2:
+            case Constant.OBSTACLE_TYPE_BIGWHITE:
                 return GenerateBigWhiteObstacleData(0);
         }
         return GenerateLineObstacleData();
@@ -1600,7 +1600,7 @@ public class GameManager : MonoBehaviour
     BoxObstacleData GenerateBoxObstacleData()
     {
         var obstacleData = new BoxObstacleData();
-        obstacleData.type = 1;
+        obstacleData.type = Constant.OBSTACLE_TYPE_BOX;
 
         float halfMinLength = 50f;
         float halfMaxLength = 250f;
@@ -1613,7 +1613,7 @@ public class GameManager : MonoBehaviour
     LineObstacleData GenerateLineObstacleData()
     {
         LineObstacleData obstacleData = new LineObstacleData();
-        obstacleData.type = 0; //非平直线
+        obstacleData.type = Constant.OBSTACLE_TYPE_LINE; //非平直线
         int segment = UnityEngine.Random.Range(1, 5);
         var rawPoints = new List<SaveableVector2>(segment);
         for (int i = 0; i < segment; i++) {
@@ -1632,7 +1632,7 @@ public class GameManager : MonoBehaviour
     public BigWhiteObstacleData GenerateBigWhiteObstacleData(float maxLength)
     {
         BigWhiteObstacleData obstacleData = new BigWhiteObstacleData();
-        obstacleData.type = 2;
+        obstacleData.type = Constant.OBSTACLE_TYPE_BIGWHITE;
 
         var rawPoints = new List<SaveableVector2>(2);
         rawPoints.Add(SaveableVector2.ZERO);
@@ -1644,7 +1644,7 @@ public class GameManager : MonoBehaviour
         obstacleData.rawPoints = rawPoints;
         obstacleData.height = 10f;
 
-        int totalCost = Mathf.CeilToInt(length / 5f);
+        int totalCost = Mathf.CeilToInt(length / Constant.PER_BIG_WHITE_OBSTACLE_LENGTH);
         obstacleData.totalCost = totalCost;
         var costs = new LinkedList<int>();
         costs.AddFirst(totalCost);

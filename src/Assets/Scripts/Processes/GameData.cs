@@ -216,7 +216,7 @@ public class GameData : CommonGameData {
             return false;
         }
 
-        if (GetHospitalCount() >= 100)
+        if (GetHospitalCount() >= Constant.HOSPITAL_LIMIT)
         {
             return false;
         }

@@ -5,7 +5,7 @@ public class GameUtils
     // 酸检数由待检数决定，每1000人至少安排1个点位
     public static int GetMcNumForAcidTest(CommunityData communityData)
     {
-        var mcNum = Mathf.CeilToInt((communityData.totalNum - communityData.deadNum - communityData.positiveNum - communityData.foundAsymptomaticNum) * 1f / 1000f);
+        var mcNum = Mathf.CeilToInt((communityData.totalNum - communityData.deadNum - communityData.positiveNum - communityData.foundAsymptomaticNum) * 1f / Constant.ACID_TEST_MC_RATIO);
         if(mcNum < 0)
         {
             mcNum = 0;
@@ -16,7 +16,7 @@ public class GameUtils
     // 酸检数由待检数决定，每1000人至少安排1个点位
     public static int GetMcNumForAcidTest(EpidemicData epidemicData)
     {
-        var mcNum = Mathf.CeilToInt((epidemicData.totalNum - epidemicData.deadNum - epidemicData.positiveNum - epidemicData.foundAsymptomaticNum) * 1f / 1000f);
+        var mcNum = Mathf.CeilToInt((epidemicData.totalNum - epidemicData.deadNum - epidemicData.positiveNum - epidemicData.foundAsymptomaticNum) * 1f / Constant.ACID_TEST_MC_RATIO);
         if(mcNum < 0)
         {
             mcNum = 0;

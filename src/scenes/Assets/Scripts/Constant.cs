@@ -31,7 +31,7 @@ public class Constant{
                                                            new Color32(0, 238, 238, 255), new Color32(255, 110, 180, 255), new Color32(171, 130, 255, 255)};
     public const float COMMUNITY_SIZE_UNIT = 100f, COMMUNITY_DISTRICT_SIZE = 250, COMMUNITY_DISTRICT_SPACE = 50, COMMUNITY_DISTRICT_PADDING = 50;
     public const int SPEED_NEXT_DAY = 0, SPEED_FIVE_DAY = 1, SPEED_TEN_DAY = 2;
-    public const int DIFFICULTY_EASY = 0, DIFFICULTY_HARD = 1, DIFFICLUTY_DEVIL = 2;
+    public const int DIFFICULTY_EASY = 0, DIFFICULTY_HARD = 1, DIFFICULTY_DEVIL = 2;
     public const int ROLE_ID_XIAOBAI = 0, ROLE_ID_ZHAOGUOZHONG = 1, ROLE_ID_WANGMO = 2;
     public const int SKILL_ID_VACCINE = 1, SKILL_ID_PRECISE = 2;
     public const string TAG_RESIDENT = "resident", TAG_OBSTACLE = "obstacle", TAG_HORIZONTAL_OBSTACLE = "horizontalObstacle", TAG_VERTICAL_OBSTACLE = "verticalObstacle";

@@ -484,25 +484,25 @@ public class CommunityEventData : EventData{//data0：小区
     public CommunityData communityData;
     public override string GetIntro(){
         switch(id){
-            case 5:
+            case ID_GOODS_CORRUPTION:
                 return string.Format("昨日，多名来自<color=#FFD700>{0}</color>的居民反映没有收到政府发放的物资，不知道这批物资去了哪里。<color=red>（小区发放物资清0）</color>", communityData.cname);
-            case 6:
+            case ID_ROTTEN_MEAT:
                 return string.Format("昨日，多名来自<color=#FFD700>{0}</color>的居民反映发放的猪肉已变质。目前政府已紧急召回这批变质猪肉，并启动相关调查问责程序。<color=red>（小区发放物资-{1}，民心-{2}）</color>", communityData.cname, ((float)args[0]).ToString("P0"), args[1]);
-            case 7:
+            case ID_BUMP_INTO_STAR:
                 return string.Format("昨日，<color=#FFD700>{0}</color>的网友爆料{3}<color=#FFD700>{1}</color>下楼做核酸时被认出，他也大方地同工作人员合照。<color=#7CFC00>（小区民心+{2}）</color>", communityData.cname, args[0], args[1], args[2]);
-            case 8:
+            case ID_ASK_FOR_GOODS:
                 return string.Format("昨日，<color=#FFD700>{0}</color>的居民拿喇叭追着居委会管理人员不停地喊话：“我们要物资！我们要饿死了！”。\n<i>1、发放物资（<color=#BFEFFF>小区发放1日份物资</color>，<color=#7CFC00>民心+{1}</color>）\n2、置之不理</i>", communityData.cname, args[0]);
-            case 9:
+            case ID_FRAUD_FOR_GOODS:
                 return string.Format("据调查，<color=#FFD700>{0}</color>索要物资的居民家中存粮充足，并不存在物资短缺的情况。当事人也表示实在是居家隔离太无聊所以才整了那么一出闹剧。<color=#7CFC00>（小区民心+{1}）</color>", communityData.cname, args[0]);
-            case 10:
+            case ID_RIOT:
                 return string.Format("<color=#FFD700>{0}</color>昨日发生大规模骚乱。据称，由于小区居民索要物资的请求多次被政府无视，居民出于无奈，为了生存，只能出此下策。<color=red>（小区内感染几率增加，民心-{1}）</color>", communityData.cname, args[0]);
-            case 11:
+            case ID_FLIP_WALL:
                 return string.Format("昨日，市公安局接到群众举报，有一男子翻墙进入<color=#FFD700>{0}</color>。目前该名男子已被民警带走。<color=red>（小区内感染几率增加）</color>", communityData.cname);
-            case 12:
+            case ID_HAIR_CUT:
                 return string.Format("{0}<color=#FFD700>{1}</color>为小区居民理发。据悉，<color=#FFD700>{2}</color>由于长期处于封闭管理，居民没有办法打理自己的形象，多数已经邋遢不堪。<color=#7CFC00>（小区民心+{3}）</color>", args[2], args[0], communityData.cname, args[1]);
-            case 15:
+            case ID_SELL_GOODS:
                 return string.Format("<color=#FFD700>{0}</color>有人打电话找你合作，说他可以把物资高价卖给小区居民，并承诺五五分成。\n<i>1、同意合作<color=#BFEFFF>（物资-{1}，资金+{2}万）</color>\n2、索要更高利润\n3、请他去公安局喝茶<color=#7CFC00>（小区民心+{3}）</color></i>", communityData.cname, args[0], args[1], args[2]);
-            case 16:
+            case ID_SELL_GOODS2:
                 if((bool)args[0]){
                     return string.Format("那人做出了让步，同意多分你三成（物资-{0}，资金+{1}万）", args[1], args[2]);
                 } else{
@@ -514,30 +514,30 @@ public class CommunityEventData : EventData{//data0：小区
     }
     public override void ProcessEvent(GameData gameData){
         switch(id){
-            case 5:
+            case ID_GOODS_CORRUPTION:
                 ProcessGoodsCorruption(gameData);
                 break;
-            case 6:
+            case ID_ROTTEN_MEAT:
                 ProcessRottenMeat(gameData);
                 break;
-            case 7:
+            case ID_BUMP_INTO_STAR:
                 ProcessBumpIntoStar(gameData);
                 break;
-            case 8:
+            case ID_ASK_FOR_GOODS:
                 break;
-            case 9:
+            case ID_FRAUD_FOR_GOODS:
                 ProcessFraudForGoods(gameData);
                 break;
-            case 10:
+            case ID_RIOT:
                 ProcessRiot(gameData);
                 break;
-            case 11:
+            case ID_FLIP_WALL:
                 ProcessFlipWall(gameData);
                 break;
-            case 12:
+            case ID_HAIR_CUT:
                 ProcessHairCut(gameData);
                 break;
-            case 16:
+            case ID_SELL_GOODS2:
                 ProcessSellGoods2(gameData);
                 break;
             default:
@@ -634,9 +634,9 @@ public class CommunityEventData : EventData{//data0：小区
     }
     public override bool ProcessOption(GameData gameData, int option){
         switch(id){
-            case 8:
+            case ID_ASK_FOR_GOODS:
                 return ProcessAskForGoodsOption(gameData, option);
-            case 15:
+            case ID_SELL_GOODS:
                 return ProcessSellGoodsOption(gameData, option);
             default:
                 return base.ProcessOption(gameData, option);
@@ -649,7 +649,7 @@ public class CommunityEventData : EventData{//data0：小区
     /// <param name="option"></param>
     /// <returns></returns>
     private bool ProcessAskForGoodsOption(GameData gameData, int option){
-        if(option == 1){
+        if(option == OPTION_1){
             int costGoodsNum = GameUtils.GetCostGoodsNum(communityData, 1);
             if(costGoodsNum > gameData.goods){
                 LightPromptPanel.Instance.Show(Constant.TEXT_GOODS_NOT_ENOUGH);
@@ -669,9 +669,9 @@ public class CommunityEventData : EventData{//data0：小区
         } else{
             if(UnityEngine.Random.Range(0f, 1f) < 0.2f){
                 CommunityEventData eventData = new CommunityEventData();
-                eventData.id = 9;
+                eventData.id = ID_FRAUD_FOR_GOODS;
                 eventData.communityData = communityData;
-                eventData.args = new object[]{10};
+                eventData.args = new object[]{Constant.EVENT_FRAUD_FOR_GOODS_MORALE};
                 eventData.ProcessEvent(gameData);
                 gameData.eventDatas.AddFirst(eventData);
             } else{
@@ -687,7 +687,7 @@ public class CommunityEventData : EventData{//data0：小区
     /// <param name="option"></param>
     /// <returns></returns>
     private bool ProcessSellGoodsOption(GameData gameData, int option){
-        if(option == 1){
+        if(option == OPTION_1){
             int decGoodsNum = (int)args[0];
             if(decGoodsNum > gameData.goods){
                 LightPromptPanel.Instance.Show(Constant.TEXT_GOODS_NOT_ENOUGH2);
@@ -701,7 +701,7 @@ public class CommunityEventData : EventData{//data0：小区
             DataBinder.Instance.Money = gameData.money;
             LightPromptPanel.Instance.Show(string.Format("物资-{0}，资金+{1}万", decGoodsNum.ToString("N0"), incMoney.ToString("N0")));
             return true;
-        } else if(option == 2){
+        } else if(option == OPTION_2){
             int decGoodsNum = (int)args[0];
             if(decGoodsNum > gameData.goods){
                 LightPromptPanel.Instance.Show(Constant.TEXT_GOODS_NOT_ENOUGH2);
@@ -709,7 +709,7 @@ public class CommunityEventData : EventData{//data0：小区
             }
             int incMoney = (int)((int)args[1] * 1.6f);
             CommunityEventData eventData = new CommunityEventData();
-            eventData.id = 16;
+            eventData.id = ID_SELL_GOODS2;
             eventData.communityData = communityData;
             bool success = UnityEngine.Random.Range(0f, 1f) < 0.5f;
             eventData.args = new object[]{

@@ -117,7 +117,7 @@ public class CommunityInfoPanel : Panel
         {
             deadRateText.text = "/";
         }
-        moraleText.text = communityData.morale.ToString() ?? "";
+        moraleText.text = communityData.morale.ToString();
 
         UpdateGoodsView();
 
@@ -279,7 +279,7 @@ public class CommunityInfoPanel : Panel
     {
         if (communityData.acidTest)
         {
-            acidTestTipsText.text = "政策已下达";
+            acidTestTipsText.text = Constant.TEXT_POLICY_PUBLISHED;
             acidTestTipsText.gameObject.SetActive(true);
 
             acidTestButton.interactable = false;
@@ -291,7 +291,7 @@ public class CommunityInfoPanel : Panel
         GameData gameData = GameData.Instance;
         if (mcNum > gameData.leftMcNum)
         {
-            acidTestTipsText.text = "医护人员不足";
+            acidTestTipsText.text = Constant.TEXT_MC_NOT_ENOUGH;
             acidTestTipsText.gameObject.SetActive(true);
 
             acidTestButton.interactable = false;
@@ -321,7 +321,7 @@ public class CommunityInfoPanel : Panel
         GameData gameData = GameData.Instance;
         if (costGoodsNum > gameData.goods)
         {
-            grantTipsText.text = "剩余物资不足一日份";
+            grantTipsText.text = Constant.TEXT_GOODS_NOT_ENOUGH;
             grantTipsText.gameObject.SetActive(true);
 
             grantButton.interactable = false;
@@ -351,7 +351,7 @@ public class CommunityInfoPanel : Panel
 
         if (homeQuarantineNum - toQuaNum <= 0)
         {
-            quarantineTipsText.text = "无居家隔离人群";
+            quarantineTipsText.text = Constant.TEXT_NO_HOME_QUARANTINE;
             quarantineTipsText.gameObject.SetActive(true);
 
             quarantineButton.interactable = false;
@@ -370,7 +370,7 @@ public class CommunityInfoPanel : Panel
 
             return;
         }
-        quarantineTipsText.text = "所有方舱已满";
+        quarantineTipsText.text = Constant.TEXT_NO_HOSPITAL_CAPACITY;
         quarantineTipsText.gameObject.SetActive(true);
 
         quarantineButton.interactable = false;
@@ -505,7 +505,7 @@ public class CommunityInfoPanel : Panel
         {
             if (gameData.CanBuildHospital())
             {
-                DialogPanel.Instance.Confirm(string.Format("方舱容量不足，是否前去扩建？"), (buttonType) =>
+                DialogPanel.Instance.Confirm("方舱容量不足，是否前去扩建？", (buttonType) =>
                 {
                     if (buttonType == DialogPanel.ButtonType.CONFIRM)
                     {
@@ -513,7 +513,7 @@ public class CommunityInfoPanel : Panel
                     }
                     else
                     {
-                        DialogPanel.Instance.Confirm(string.Format("是否确认继续隔离？（只能隔离部分人群）"),
+                        DialogPanel.Instance.Confirm("是否确认继续隔离？（只能隔离部分人群）",
                             (continueButtonType) =>
                             {
                                 if (continueButtonType == DialogPanel.ButtonType.CONFIRM)
@@ -526,7 +526,7 @@ public class CommunityInfoPanel : Panel
             }
             else
             {
-                DialogPanel.Instance.Confirm(string.Format("方舱容量不足，是否确认继续隔离？（只能隔离部分人群）"),
+                DialogPanel.Instance.Confirm("方舱容量不足，是否确认继续隔离？（只能隔离部分人群）",
                     (buttonType) =>
                     {
                         if (buttonType == DialogPanel.ButtonType.CONFIRM)
@@ -596,9 +596,9 @@ public class CommunityInfoPanel : Panel
         int id = communityData.id + 1;
         if (id > communityDatas.Count)
             id = 1;
-        CommunityData prevCommunity = communityDatas[id - 1];
+        CommunityData nextCommunity = communityDatas[id - 1];
         Clear();
-        UpdateView(prevCommunity);
+        UpdateView(nextCommunity);
     }
 
     public void HandleClickLockImage()

@@ -161,7 +161,7 @@ public class EventData
             if (lockState == CommunityData.LockState.LOCKING || lockState == CommunityData.LockState.LOCKED)
             {
                 int morale = communityData.morale + addMorale;
-                morale = Mathf.Min(morale, 100);
+                morale = Mathf.Min(morale, Constant.COMMUNITY_MORALE_LIMIT);
                 communityData.morale = morale;
             }
         }
@@ -170,7 +170,7 @@ public class EventData
     private void ProcessTaxIncome(GameData gameData)
     {
         int money = (int)args[0] + gameData.money;
-        money = Mathf.Min(money, 999999999);
+        money = Mathf.Min(money, Constant.MONEY_LIMIT);
         gameData.money = money;
         DataBinder.Instance.Money = money;
     }
@@ -251,7 +251,7 @@ public class EventData
 
         EventData eventData = new EventData();
         eventData.id = ID_GOODS_SUPPORT;
-        eventData.args = new object[]{200000};
+        eventData.args = new object[]{Constant.GOODS_SUPPORT_NUM};
         return eventData;
     }
     
@@ -271,13 +271,13 @@ public class EventData
 
         EventData eventData = new EventData();
         eventData.id = ID_MC_SUPPORT;
-        eventData.args = new object[]{20};
+        eventData.args = new object[]{Constant.MC_SUPPORT_NUM};
         return eventData;
     }
     
     private static EventData GenerateAerobicsEvent(GameData gameData)
     {
-        StarData starData = gameData.GetStarData(1);
+        StarData starData = gameData.GetStarData(StarData.ID_NIUGENTIAN);
         if (starData == null)
         {
             return null;
@@ -306,7 +306,7 @@ public class EventData
         
         EventData eventData = new EventData();
         eventData.id = ID_AEROBICS;
-        eventData.args = new object[]{starData.GetName(), ID_RIOT, starData.GetTitle()};
+        eventData.args = new object[]{starData.GetName(), Constant.EVENT_AEROBICS_MORALE, starData.GetTitle()};
         return eventData;
     }
 
@@ -382,7 +382,7 @@ public class EventData
         CommunityEventData eventData = new CommunityEventData();
         eventData.id = ID_ROTTEN_MEAT;
         eventData.communityData = cd;
-        eventData.args = new object[]{0.5f, 5}; // 损失50%的物资，减少5点民心
+        eventData.args = new object[]{Constant.EVENT_ROTTEN_MEAT_GOODS_RATIO, Constant.EVENT_ROTTEN_MEAT_MORALE}; // 损失50%的物资，减少5点民心
         return eventData;
     }
     
@@ -417,7 +417,7 @@ public class EventData
         CommunityEventData eventData = new CommunityEventData();
         eventData.id = ID_BUMP_INTO_STAR;
         eventData.communityData = cd;
-        eventData.args = new object[]{starData.GetName(), 20, starData.GetTitle()};
+        eventData.args = new object[]{starData.GetName(), Constant.EVENT_BUMP_INTO_STAR_MORALE, starData.GetTitle()};
         return eventData;
     }
     
@@ -460,7 +460,7 @@ public class EventData
         CommunityEventData eventData = new CommunityEventData();
         eventData.id = ID_ASK_FOR_GOODS;
         eventData.communityData = cd;
-        eventData.args = new object[] {5 }; // 减少5点民心
+        eventData.args = new object[] {Constant.EVENT_ASK_FOR_GOODS_OPTION1_MORALE };
         return eventData;
     }
     
@@ -509,7 +509,7 @@ public class EventData
         CommunityEventData eventData = new CommunityEventData();
         eventData.id = ID_RIOT;
         eventData.communityData = cd;
-        eventData.args = new object[] {20, UnityEngine.Random.Range(0.3f, 1f)}; // 减少20点民心，随机损坏比例
+        eventData.args = new object[] {Constant.EVENT_RIOT_MORALE, UnityEngine.Random.Range(0.3f, 1f)}; // 减少20点民心，随机损坏比例
         return eventData;
     }
     
@@ -543,7 +543,7 @@ public class EventData
     
     private static EventData GenerateHairCutEvent(GameData gameData)
     {
-        StarData starData = gameData.GetStarData(3);
+        StarData starData = gameData.GetStarData(StarData.ID_LI_TONY);
         if (starData == null)
         {
             return null;
@@ -558,7 +558,7 @@ public class EventData
         CommunityEventData eventData = new CommunityEventData();
         eventData.id = ID_HAIR_CUT;
         eventData.communityData = cd;
-        eventData.args = new object[]{starData.GetName(), 30, starData.GetTitle()};
+        eventData.args = new object[]{starData.GetName(), Constant.EVENT_HAIR_CUT_MORALE, starData.GetTitle()};
         return eventData;
     }
     
