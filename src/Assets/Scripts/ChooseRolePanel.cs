@@ -49,17 +49,17 @@ public class ChooseRolePanel : Panel
     {
         base.AfterShow(args);
         OnSelectedRoleChanged(DataBinder.Instance.SelectedRoleId);
-        AddRoleItem(0);
-        AddRoleItem(1);
-        AddRoleItem(2);
+        AddRoleItem(Constant.ROLE_ID_XIAOBAI);
+        AddRoleItem(Constant.ROLE_ID_ZHAOGUOZHONG);
+        AddRoleItem(Constant.ROLE_ID_WANGMO);
     }
 
     private void AddRoleItem(int roleId)
     {
         bool locked = false;
-        if (roleId != 0)
+        if (roleId != Constant.ROLE_ID_XIAOBAI)
         {
-            locked = PlayerPrefs.GetInt("Role/" + roleId, 0) <= 0;
+            locked = PlayerPrefs.GetInt(Constant.KEY_ROLE_LOCKED_PREFIX + roleId, 0) <= 0;
         }
         GameObject gameObj = Instantiate(roleItemPrefab, roleItemList);
         RoleItem roleItem = gameObj.GetComponent<RoleItem>();
@@ -74,16 +74,16 @@ public class ChooseRolePanel : Panel
         nameText.text = Constant.GetRoleCname(value);
         switch (value)
         {
-            case 0:
+            case Constant.ROLE_ID_XIAOBAI:
                 introText.text = "政府管理菜鸟";
                 break;
-            case 1:
+            case Constant.ROLE_ID_ZHAOGUOZHONG:
                 introText.text = "政府管理老兵";
-                skillId = 1;
+                skillId = Constant.SKILL_ID_VACCINE;
                 break;
-            case 2:
+            case Constant.ROLE_ID_WANGMO:
                 introText.text = "封神爱好者";
-                skillId = 2;
+                skillId = Constant.SKILL_ID_PRECISE;
                 break;
         }
         portraitImage.sprite = Resources.Load<Sprite>("Role/Portrait/" + value);

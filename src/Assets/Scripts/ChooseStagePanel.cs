@@ -39,7 +39,7 @@ public class ChooseStagePanel : Panel
         base.AfterShow(args);
         StageSaveData stageSave = StageSaveData.Instance;
         int stageMode = DataBinder.Instance.stageMode;
-        if (stageMode == 2)
+        if (stageMode == Constant.STAGE_MODE_SPEED)
         {
             speedBgImage.SetActive(true);
             speedText.text = stageSave.GetSpeed().ToString();
@@ -48,15 +48,15 @@ public class ChooseStagePanel : Panel
         {
             speedBgImage.SetActive(false);
         }
-        tipsButton.SetActive(stageMode != 0);
+        tipsButton.SetActive(stageMode != Constant.STAGE_MODE_NORMAL);
         tilteImage.sprite = Resources.Load<Sprite>("Stage/Title/" + stageMode);
-        DataBinder.Instance.OperationMode = 0;
+        DataBinder.Instance.OperationMode = Constant.OPERATION_MODE_NORMAL;
         currentStageId = stageSave.GetCurrentStageId(stageMode);
-        currentNormalStageId = stageSave.GetCurrentStageId(0);
+        currentNormalStageId = stageSave.GetCurrentStageId(Constant.STAGE_MODE_NORMAL);
         // 定位到玩家可选进度的关卡页
         int stageId = currentStageId + 1;
-        stageId = Mathf.Min(stageId, 20);
-        showPage = (int)(stageId / (stagePerPage + 1));
+        stageId = Mathf.Min(stageId, Constant.MAX_STAGE_ID);
+        showPage = stageId / (stagePerPage + 1);
         OnPageChanged();
         //  强制加载stageId所涉及的文件
         StageConfigs.Instance.GetStageConfigData(stageId);
@@ -82,12 +82,12 @@ public class ChooseStagePanel : Panel
         string tipsString;
         switch (stageMode)
         {
-            case 1:
+            case Constant.STAGE_MODE_REVERSE:
                 tipsString = "1、设置障碍物使不同颜色小球的接触次数达到目标值\n2、通关普通模式后解锁对应的关卡";
                 break;
-            case 2:
+            case Constant.STAGE_MODE_SPEED:
                 int speed = StageSaveData.Instance.GetSpeed();
-                tipsString = string.Format("1、小球速度为普通关卡的指定倍数\n2、通关普通模式后解锁对应的关卡\n3、通关当前倍速下所有关卡后倍速升级，最大可升至{1}倍速", speed, 3);
+                tipsString = string.Format("1、小球速度为普通关卡的指定倍数\n2、通关普通模式后解锁对应的关卡\n3、通关当前倍速下所有关卡后倍速升级，最大可升至{1}倍速", speed, Constant.SPEED_STAGE_MAX_SPEED);
                 break;
             default:
                 return;
@@ -102,7 +102,7 @@ public class ChooseStagePanel : Panel
         for (int i = 0; i < stagePerPage; i++)
         {
             int thisStageId = stageId + i;
-            if (thisStageId > 20)
+            if (thisStageId > Constant.MAX_STAGE_ID)
             {
                 for (int j = stageItemList.childCount - 1; j >= i; j--)
                 {
@@ -111,7 +111,7 @@ public class ChooseStagePanel : Panel
                 break;
             }
             bool locked;
-            if (DataBinder.Instance.stageMode == 0)
+            if (DataBinder.Instance.stageMode == Constant.STAGE_MODE_NORMAL)
             {
                 locked = thisStageId > currentStageId + 1;
             } else
@@ -128,11 +128,11 @@ public class ChooseStagePanel : Panel
             {
                 gameObj = Instantiate(stageItemPrefab, stageItemList);
             }
-            StageItem roleItem = gameObj.GetComponent<StageItem>();
-            roleItem.UpdateData(thisStageId, locked, played);
+            StageItem stageItem = gameObj.GetComponent<StageItem>();
+            stageItem.UpdateData(thisStageId, locked, played);
         }
         prevButton.SetActive(showPage > 0);
-        int maxPage = (int)(20 / (stagePerPage + 1));
+        int maxPage = Constant.MAX_STAGE_ID / (stagePerPage + 1);
         nextButton.SetActive(showPage < maxPage);
     }
 }

@@ -128,17 +128,17 @@ public class CommunitiesPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, 
     {
         int index = communityData.id;
         var child = communitiesContainer.GetChild(index - 1);
-        var script = child.GetComponent<CommunityIcon>();
-        script.UpdateLockStateView();
-        script.UpdateGatesView();
+        var communityIcon = child.GetComponent<CommunityIcon>();
+        communityIcon.UpdateLockStateView();
+        communityIcon.UpdateGatesView();
     }
 
     private void OnStateChanged(CommunityData communityData)
     {
         int index = communityData.id;
         var child = communitiesContainer.GetChild(index - 1);
-        var script = child.GetComponent<CommunityIcon>();
-        script.UpdateState();
+        var communityIcon = child.GetComponent<CommunityIcon>();
+        communityIcon.UpdateState();
     }
 
     public Transform GetCommunityIcon(int communityId)
@@ -158,14 +158,14 @@ public class CommunitiesPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, 
 
     private void OnOperationModeChanged(int oldValue, int value)
     {
-        if (DataBinder.Instance.gameMode != 1) return;
-        if (value == 2)
+        if (DataBinder.Instance.gameMode != Constant.GAME_MODE_STAGE) return;
+        if (value == Constant.OPERATION_MODE_STREAM)
         {
             for (int i = communitiesContainer.childCount - 1; i >= 0; i--)
             {
                 communitiesContainer.GetChild(i).GetComponent<CommunityIcon>().ShowResidentPreviews(false);
             }
-        } else if (oldValue == 2)
+        } else if (oldValue == Constant.OPERATION_MODE_STREAM)
         {
             for (int i = communitiesContainer.childCount - 1; i >= 0; i--)
             {

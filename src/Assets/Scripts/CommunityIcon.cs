@@ -32,16 +32,16 @@ public class CommunityIcon : MonoBehaviour
         this.data = data;
         nameText.text = data.cname;
         int totalNum = data.totalNum;
-        float size = 100f;
+        float size = Constant.COMMUNITY_SIZE_UNIT;
         if (totalNum > 1000)
         {
             size += (totalNum - 1000) / 100f;
         }
         rectTransform.sizeDelta = new Vector2(size, size);
-        float posShakeRange = (250f - size) / 2;
+        float posShakeRange = (Constant.COMMUNITY_DISTRICT_SIZE - size) / 2;
         float itemPosShake_X = Random.Range(-posShakeRange, posShakeRange);
         float itemPosShake_Y = Random.Range(-posShakeRange, posShakeRange);
-        if (DataBinder.Instance.gameMode == 1)
+        if (DataBinder.Instance.gameMode == Constant.GAME_MODE_STAGE)
         {
             itemPosShake_X = data.diffX;
             itemPosShake_Y = data.diffY;
@@ -69,11 +69,11 @@ public class CommunityIcon : MonoBehaviour
         bool gateTop = (gates & 1) > 0;
         bool gateBottom = (gates & 2) > 0;
         bool gateLeft = (gates & 4) > 0;
-        bool gateRigth = (gates & 8) > 0;
+        bool gateRight = (gates & 8) > 0;
         topWallImage.color = gateTop ? LOCKED_GATE : WALL;
         bottomWallImage.color = gateBottom ? LOCKED_GATE : WALL;
         leftWallImage.color = gateLeft ? LOCKED_GATE : WALL;
-        rightWallImage.color = gateRigth ? LOCKED_GATE : WALL;
+        rightWallImage.color = gateRight ? LOCKED_GATE : WALL;
 
         if (gateTop)
         {
@@ -87,7 +87,7 @@ public class CommunityIcon : MonoBehaviour
         {
             boxBounds.leftCollider.SetAsWeakObstacle();
         }
-        if (gateRigth)
+        if (gateRight)
         {
             boxBounds.rightCollider.SetAsWeakObstacle();
         }
@@ -119,7 +119,7 @@ public class CommunityIcon : MonoBehaviour
 
     public void UpdateState()
     {
-        if (DataBinder.Instance.GameMode != 0)
+        if (DataBinder.Instance.GameMode != Constant.GAME_MODE_NORMAL)
         {
             Color[] colors = Constant.COMMUNITY_COLORS;
             stateImage.color = colors[(data.id - 1) % colors.Length];
@@ -183,7 +183,7 @@ public class CommunityIcon : MonoBehaviour
     }
     public void HandleClickIcon()
     {
-        if (DataBinder.Instance.GameMode != 0)
+        if (DataBinder.Instance.GameMode != Constant.GAME_MODE_NORMAL)
         {
             return;
         }
@@ -211,20 +211,20 @@ public class CommunityIcon : MonoBehaviour
     private void UpdateResidentPreviews()
     {
         residentPreviewList.gameObject.SetActive(true);
-        int ranger = data.stageNormalNum;
-        if (ranger > 0)
+        int normal = data.stageNormalNum;
+        if (normal > 0)
         {
-            SpawnResidentPreviewItem(0, ranger);
+            SpawnResidentPreviewItem(Constant.R_TYPE_NORMAL, normal);
         }
         int rampage = data.stageRampageNum;
         if (rampage > 0)
         {
-            SpawnResidentPreviewItem(1, rampage);
+            SpawnResidentPreviewItem(Constant.R_TYPE_FLASH, rampage);
         }
         int micro = data.stageMicroNum;
         if (micro > 0)
         {
-            SpawnResidentPreviewItem(2, micro);
+            SpawnResidentPreviewItem(Constant.R_TYPE_MICRO, micro);
         }
     }
     private void SpawnResidentPreviewItem(int rType, int num)

@@ -14,7 +14,7 @@ public class LoginManager
 
     public void Init()
     {
-        if (Constant.pf == 1)
+        if (Constant.pf == Constant.PF_TAPTAP)
         {
             InitTapTap();
         }
@@ -22,7 +22,7 @@ public class LoginManager
 
     public void Login()
     {
-        if (Constant.pf == 1)
+        if (Constant.pf == Constant.PF_TAPTAP)
         {
             LoginTapTap();
         }
@@ -35,7 +35,7 @@ public class LoginManager
 
     public void AntiAddictionCheck()
     {
-        if (Constant.pf == 1)
+        if (Constant.pf == Constant.PF_TAPTAP)
         {
             LoginTapTap();
         }
@@ -47,7 +47,7 @@ public class LoginManager
 
     public void Logout()
     {
-        if (Constant.pf == 1)
+        if (Constant.pf == Constant.PF_TAPTAP)
         {
             LogoutTapTap();
         }
@@ -60,15 +60,15 @@ public class LoginManager
 
     public void OnPause(bool pauseStatus)
     {
-        if (Constant.pf == 1)
+        if (Constant.pf == Constant.PF_TAPTAP)
         {
-            OnPuaseTapTap(pauseStatus);
+            OnPauseTapTap(pauseStatus);
         }
     }
 
     public void OnQuit()
     {
-        if (Constant.pf == 1)
+        if (Constant.pf == Constant.PF_TAPTAP)
         {
             OnQuitTapTap();
         }
@@ -121,10 +121,10 @@ public class LoginManager
         }
         catch (System.Exception ex)
         {
-            if (ex is TapException)
+            if (ex is TapException tapException)
             {
-                Debug.Log(string.Format("taptap登录异常，code:{0} message:{1}", ((TapException)ex).code, ((TapException)ex).message));
-                if (((TapException)ex).code == 80002)
+                Debug.Log(string.Format("taptap登录异常，code:{0} message:{1}", tapException.code, tapException.message));
+                if (tapException.code == 80002)
                 {
                     Debug.Log("taptap登录取消");
                 }
@@ -142,7 +142,7 @@ public class LoginManager
         Debug.Log("taptap已登出");
     }
 
-    private void OnPuaseTapTap(bool pauseStatus)
+    private void OnPauseTapTap(bool pauseStatus)
     {
         if (!DataBinder.Instance.antiAddictionChecked)
         {

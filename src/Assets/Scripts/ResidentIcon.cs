@@ -69,14 +69,14 @@ public class ResidentIcon : MonoBehaviour
 
 		if (stageMode)
 		{
-			int scommunityId = (communityId - 1) % Constant.COMMUNITY_COLORS.Length + 1;
+			int colorIndex = (communityId - 1) % Constant.COMMUNITY_COLORS.Length + 1;
 			if(rType == Constant.R_TYPE_MICRO)
             {
-				iconImage.sprite = Resources.Load<Sprite>("Icon/rs" + scommunityId);
+				iconImage.sprite = Resources.Load<Sprite>("Icon/rs" + colorIndex);
 			}
             else
             {
-				iconImage.sprite = Resources.Load<Sprite>("Icon/r" + scommunityId);
+				iconImage.sprite = Resources.Load<Sprite>("Icon/r" + colorIndex);
 			}
 		}
 		else if (rampage)

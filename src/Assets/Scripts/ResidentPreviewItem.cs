@@ -12,18 +12,18 @@ public class ResidentPreviewItem : MonoBehaviour
     /// </summary>
     public void UpdateData(int communityId, int rType, int num)
     {
-        int thirdColorIndex = (communityId - 1) % Constant.COMMUNITY_COLORS.Length + 1;
-        if (rType == 2)
+        int colorIndex = (communityId - 1) % Constant.COMMUNITY_COLORS.Length + 1;
+        if (rType == Constant.R_TYPE_MICRO)
         {
-            iconImage.sprite = Resources.Load<Sprite>("icon/rs" + thirdColorIndex);
+            iconImage.sprite = Resources.Load<Sprite>("icon/rs" + colorIndex);
         }
         else
         {
-            iconImage.sprite = Resources.Load<Sprite>("icon/r" + thirdColorIndex);
+            iconImage.sprite = Resources.Load<Sprite>("icon/r" + colorIndex);
         }
         iconImage.SetNativeSize();
 
-        flashImage.SetActive(rType == 1);
+        flashImage.SetActive(rType == Constant.R_TYPE_FLASH);
         numText.text = num.ToString();
     }
 }

@@ -88,27 +88,27 @@ public class ResultPanel : Panel
         List<string> conditionContents = new List<string>();
         switch (endingType)
         {
-            case 1:
+            case Constant.RESULT_PERFECT_VICTORY:
                 conditionContents.Add("现有确诊 0");
                 conditionContents.Add("无症状感染者（真实） 0");
                 conditionContents.Add("累计死亡 0");
                 break;
-            case 2:
+            case Constant.RESULT_VICTORY:
                 conditionContents.Add("现有确诊 0");
                 conditionContents.Add("无症状感染者（真实） 0");
                 conditionContents.Add("累计死亡 <50%");
                 break;
-            case 3:
+            case Constant.RESULT_BITTER_VICTORY:
                 conditionContents.Add("现有确诊 0");
                 conditionContents.Add("无症状感染者（真实） 0");
                 conditionContents.Add("累计死亡 >=50%");
                 break;
-            case 4:
+            case Constant.RESULT_HERD_IMMUNITY:
                 conditionContents.Add("天数 >=180");
                 conditionContents.Add("感染率（真实） >=90%");
                 conditionContents.Add("无症状比例（真实） >=90%");
                 break;
-            case 5:
+            case Constant.RESULT_LOSE:
                 conditionContents.Add("天数 <90");
                 conditionContents.Add("感染率（真实） >50%");
                 break;

@@ -22,11 +22,11 @@ public class SkillItem : MonoBehaviour
             string skillName, skillIntro;
             switch (skillId)
             {
-                case 1:
+                case Constant.SKILL_ID_VACCINE:
                     skillName = "接种疫苗";
                     skillIntro = "开局时所有人处于已接种过疫苗的状态，游戏前90天病毒的传染性和致死率大幅下降。";
                     break;
-                case 2:
+                case Constant.SKILL_ID_PRECISE:
                     skillName = "精准防控";
                     skillIntro = "封闭管理状态下小区每日减少的民心大幅下降，但是相应的感染概率略有上升。";
                     break;

@@ -62,7 +62,7 @@ public class MainMenu : MonoBehaviour
 
     void Start()
     {
-        if (PlayerPrefs.GetInt("AgreeUserPrivacy", 0) > 0)
+        if (PlayerPrefs.GetInt(Constant.KEY_AGREE_USER_PRIVACY, 0) > 0)
         {
             Login();
         }
@@ -98,26 +98,26 @@ public class MainMenu : MonoBehaviour
 
     public void HandleStageButton()
     {
-        DataBinder.Instance.stageMode = 0;
+        DataBinder.Instance.stageMode = Constant.STAGE_MODE_NORMAL;
         ChooseStagePanel.Instance.Show();
         gameObject.SetActive(false);
     }
 
     public void HandleReverseStageButton()
     {
-        DataBinder.Instance.stageMode = 1;
+        DataBinder.Instance.stageMode = Constant.STAGE_MODE_REVERSE;
         ChooseStagePanel.Instance.Show();
         gameObject.SetActive(false);
     }
 
     public void HandleSpeedStageButton()
     {
-        if (StageSaveData.Instance.GetCurrentStageId(0) < 10)
+        if (StageSaveData.Instance.GetCurrentStageId(Constant.STAGE_MODE_NORMAL) < Constant.SPEED_STAGE_UNLOCK_STAGE_ID)
         {
             LightPromptPanel.Instance.Show("通过普通关卡第10关后解锁", true);
             return;
         }
-        DataBinder.Instance.stageMode = 2;
+        DataBinder.Instance.stageMode = Constant.STAGE_MODE_SPEED;
         ChooseStagePanel.Instance.Show();
         gameObject.SetActive(false);
     }
@@ -156,7 +156,7 @@ public class MainMenu : MonoBehaviour
             UIUtils.Disable(continueButton.gameObject);
         }
 
-        if (StageSaveData.Instance.GetCurrentStageId(0) < 10)
+        if (StageSaveData.Instance.GetCurrentStageId(Constant.STAGE_MODE_NORMAL) < Constant.SPEED_STAGE_UNLOCK_STAGE_ID)
         {
             UIUtils.Disable(speedStageButton.gameObject);
         }
@@ -170,7 +170,7 @@ public class MainMenu : MonoBehaviour
     {
         var loginStatus = DataBinder.Instance.Login;
         loginButton.gameObject.SetActive(!loginStatus);
-        if (Constant.pf == 0)
+        if (Constant.pf == Constant.PF_NONE)
         {
             logoutButton.gameObject.SetActive(false);
         }

@@ -18,7 +18,7 @@ public class BuildHospitalPanel : Fenlenia.UI.Panel
         base.Clear();
         for(int i = buildHospitalItemList.childCount - 1; i >= 0; i--)
         {
-            Destroy(buildHospitalItemList.GetChild(i).GetComponent<BuildHospitalItem>().gameObject);
+            Destroy(buildHospitalItemList.GetChild(i).gameObject);
         }
     }
 

@@ -1533,7 +1533,7 @@ public class GameManager : MonoBehaviour
         var configDatas = new List<HospitalConfigData>();
 
         HospitalConfigData normalHospitalConfig = new HospitalConfigData();
-        normalHospitalConfig.id = 1;
+        normalHospitalConfig.id = HospitalConfigData.ID_SMALL;
         normalHospitalConfig.capacity = 200;
         normalHospitalConfig.money = 1000;
         normalHospitalConfig.time = 2;
@@ -1549,7 +1549,7 @@ public class GameManager : MonoBehaviour
         }
 
         var bigHospitalConfig = new HospitalConfigData();
-        bigHospitalConfig.id = 2;
+        bigHospitalConfig.id = HospitalConfigData.ID_MIDDLE;
         bigHospitalConfig.capacity = 1000;
         bigHospitalConfig.money = 3000;
         bigHospitalConfig.time = 4;
@@ -1565,7 +1565,7 @@ public class GameManager : MonoBehaviour
         }
 
         var superBigHospitalConfig = new HospitalConfigData();
-        superBigHospitalConfig.id = 3;
+        superBigHospitalConfig.id = HospitalConfigData.ID_BIG;
         superBigHospitalConfig.capacity = 20000;
         superBigHospitalConfig.money = 10000;
         superBigHospitalConfig.time = 7;

@@ -20,13 +20,13 @@ public class BuildHospitalItem : MonoBehaviour
         var name = "";
         switch(hospitalConfigData.id)
         {
-            case 1:
+            case HospitalConfigData.ID_SMALL:
                 name = "<color=#2A82E4>小型方舱</color>";
                 break;
-            case 2:
+            case HospitalConfigData.ID_MIDDLE:
                 name = "<color=#9400D3>中型方舱</color>";
                 break;
-            case 3:
+            case HospitalConfigData.ID_BIG:
                 name = "<color=#FF8D1A>大型方舱</color>";
                 break;
         }

@@ -40,7 +40,6 @@ public class HospitalPanel : Panel
 		for (int i = hospitalItemList.childCount - 1; i >= 0; --i)
 		{
 			Transform childTransform = hospitalItemList.GetChild(i);
-			HospitalInfoItem hospitalInfoItem = childTransform.GetComponent<HospitalInfoItem>();
 
 			Destroy(childTransform.gameObject);
 		}
@@ -124,7 +123,7 @@ public class HospitalPanel : Panel
 			return;
 		}
 
-		if (gameData.GetHospitalCount() >= 100)
+		if (gameData.GetHospitalCount() >= Constant.HOSPITAL_LIMIT)
 		{
 			LightPromptPanel.Instance.Show("方舱数量达到上限");
 

@@ -26,10 +26,10 @@ public class ObstaclePreviewItem : MonoBehaviour
 		this.obstacleData = obstacleData;
         switch (obstacleType)
         {
-            case 1:
+            case Constant.OBSTACLE_TYPE_BOX:
                 UpdateBoxObstacle(obstacleData as BoxObstacleData);
                 break;
-            case 2:
+            case Constant.OBSTACLE_TYPE_BIGWHITE:
 				UpdateBigWhiteObstacleImpl(false);
                 break;
             default:
@@ -65,8 +65,8 @@ public class ObstaclePreviewItem : MonoBehaviour
 
     private void UpdateBoxObstacle(BoxObstacleData boxObstacleData)
     {
-		GameObject tempObstacle = Instantiate(Resources.Load<GameObject>("Obstacles/BoxObstacle"), iconContainer);
-		RectTransform rt = tempObstacle.GetComponent<RectTransform>();
+		GameObject boxObstacle = Instantiate(Resources.Load<GameObject>("Obstacles/BoxObstacle"), iconContainer);
+		RectTransform rt = boxObstacle.GetComponent<RectTransform>();
 
 		float targetWidth = boxObstacleData.width;
 		float targetHeight = boxObstacleData.height;
@@ -82,7 +82,7 @@ public class ObstaclePreviewItem : MonoBehaviour
 
     private void UpdateLineObstacle(LineObstacleData lineObstacleData)
     {
-		GameObject tempObstacle = Resources.Load<GameObject>("Obstacles/LineObstacle");
+		GameObject lineObstaclePrefab = Resources.Load<GameObject>("Obstacles/LineObstacle");
 		List<SaveableVector2> points = lineObstacleData.rawPoints;
 
 		Transform container = new GameObject().transform;
@@ -99,7 +99,7 @@ public class ObstaclePreviewItem : MonoBehaviour
 		{
 			float length = point.x;
 
-			RectTransform rt = Instantiate(tempObstacle, container).GetComponent<RectTransform>();
+			RectTransform rt = Instantiate(lineObstaclePrefab, container).GetComponent<RectTransform>();
 			rt.pivot = Vector2.up * 0.5f;
 			rt.localPosition = pos;
 			rt.sizeDelta = new Vector2(length, height);
@@ -128,7 +128,7 @@ public class ObstaclePreviewItem : MonoBehaviour
 
     private void UpdateBigWhiteObstacleImpl(bool template)
     {
-		Instantiate(Resources.Load<GameObject>("Obstacles/BigWhiteObstacle"), iconContainer).GetComponent<BigWhiteObstacle>().UpdateData(DataBinder.Instance.gameMode == 1);
+		Instantiate(Resources.Load<GameObject>("Obstacles/BigWhiteObstacle"), iconContainer).GetComponent<BigWhiteObstacle>().UpdateData(DataBinder.Instance.gameMode == Constant.GAME_MODE_STAGE);
 
 		if (template)
 		{
@@ -153,7 +153,7 @@ public class ObstaclePreviewItem : MonoBehaviour
 
     public void UpdateBigWhiteObstacle()
     {
-        obstacleType = 2;
+        obstacleType = Constant.OBSTACLE_TYPE_BIGWHITE;
 
         UpdateBigWhiteObstacleImpl(true);
 
@@ -168,18 +168,18 @@ public class ObstaclePreviewItem : MonoBehaviour
 			return;
 		}
 
-		if(obstacleType == 2 && null == obstacleData)
+		if(obstacleType == Constant.OBSTACLE_TYPE_BIGWHITE && null == obstacleData)
 		{
 			// 从数据的剩余大白牛数值计算可生成长度米数，更新
 			int leftBigWhiteNum = DataBinder.Instance.gameData.leftBigWhiteNum;
 			if(leftBigWhiteNum < Constant.GetMinBigWhiteNum())
 			{
-				string tips = (DataBinder.Instance.gameMode == 1) ? "白色障碍物剩余长度不够，无法设置新的障碍物" : "大白数量过少，无法形成新的人墙";
+				string tips = (DataBinder.Instance.gameMode == Constant.GAME_MODE_STAGE) ? Constant.TEXT_BIG_WHITE_NOT_ENOUGH2 : Constant.TEXT_BIG_WHITE_NOT_ENOUGH;
 				LightPromptPanel.Instance.Show(tips);
 
 				return;
 			}
-			float length = leftBigWhiteNum * 5f;
+			float length = leftBigWhiteNum * Constant.PER_BIG_WHITE_OBSTACLE_LENGTH;
 
 			obstacleData = GameManager.Instance.GenerateBigWhiteObstacleData(length);
 		}

@@ -84,13 +84,13 @@ public class ObstacleStorePanel : PopUpPanel
 			}
 		}
 
-		if(DataBinder.Instance.GameMode == 1)
+		if(DataBinder.Instance.GameMode == Constant.GAME_MODE_STAGE)
 		{
 			numText.text = $"{setCount}/{obstacleCount}";
 		}
 		else
 		{
-			numText.text = $"{obstacleCount}/{10}";
+			numText.text = $"{obstacleCount}/{Constant.OBSTACLE_LIMIT}";
 		}
 	}
 

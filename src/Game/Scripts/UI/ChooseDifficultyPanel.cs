@@ -29,9 +29,9 @@ public class ChooseDifficultyPanel : Fenlenia.UI.Panel
     protected override void AfterShow(params object[] args)
     {
         base.AfterShow(args);
-        AddDifficultyItem(0);
-        AddDifficultyItem(1);
-        AddDifficultyItem(2);
+        AddDifficultyItem(Constant.DIFFICULTY_EASY);
+        AddDifficultyItem(Constant.DIFFICULTY_HARD);
+        AddDifficultyItem(Constant.DIFFICULTY_DEVIL);
     }
 
     private void AddDifficultyItem(int difficulty)

@@ -17,14 +17,14 @@ public class DifficultyItem : MonoBehaviour
 
         switch (difficulty)
         {
-            case 0:
+            case Constant.DIFFICULTY_EASY:
                 AddInfoItem("初始资源", "多");
                 AddInfoItem("小区规模", "小");
                 AddInfoItem("初始方舱数量", "小型方舱x1");
                 AddInfoItem("初始感染人数", "少");
                 AddInfoItem("病毒特性", "传染性弱，致死率低");
                 break;
-            case 1:
+            case Constant.DIFFICULTY_HARD:
                 AddInfoItem("初始资源", "中");
                 AddInfoItem("小区规模", "中");
                 AddInfoItem("初始方舱数量", "中型方舱x1");
@@ -61,7 +61,7 @@ public class DifficultyItem : MonoBehaviour
     {
         DataBinder.Instance.selectedDifficulty = difficulty;
         DataBinder.Instance.selectedRoleLocked = false;
-        DataBinder.Instance.selectedRoleId = 0;
+        DataBinder.Instance.selectedRoleId = Constant.ROLE_ID_XIAOBAI;
 
         ChooseRolePanel.Instance.Show();
         ChooseDifficultyPanel.Instance.Hide(null);
