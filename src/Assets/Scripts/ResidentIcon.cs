@@ -293,7 +293,7 @@ public class ResidentIcon : MonoBehaviour
 			case Constant.TAG_OBSTACLE:
 				if (PhysicsConfig.fastCollision)
 				{
-					Vector2 newDir = (Vector2)(this.transform.position - go.transform.position);
+					Vector2 newDir = this.transform.position - go.transform.position;
 					newDir.Normalize();
 
 					float mag = velocity.magnitude;

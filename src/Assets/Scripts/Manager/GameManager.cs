@@ -375,7 +375,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    int GetNumHelper(int baseNum, float chance) //概率近似取整
+    int RoundByChance(int baseNum, float chance) //概率近似取整
     {
         float actualNum = baseNum * chance;
         int num = (int)actualNum;
@@ -553,12 +553,12 @@ public class GameManager : MonoBehaviour
 
             int leftAsymptomaticNum = epidemicData.leftAsymptomaticNum;
             if (leftAsymptomaticNum > 0) {
-                int toHealthyNum = GetNumHelper(leftAsymptomaticNum,
+                int toHealthyNum = RoundByChance(leftAsymptomaticNum,
                     virusData.GetAsymptomaticToHealthyRate(pendingDays));
                 newlyInfectedNum += toHealthyNum;
                 leftAsymptomaticNum -= toHealthyNum;
 
-                int toPositiveNum = GetNumHelper(leftAsymptomaticNum, virusData.GetAsymptomaticToPositiveRate(pendingDays));
+                int toPositiveNum = RoundByChance(leftAsymptomaticNum, virusData.GetAsymptomaticToPositiveRate(pendingDays));
                 if (toPositiveNum > leftAsymptomaticNum) {
                     toPositiveNum = leftAsymptomaticNum;
                 }
@@ -570,11 +570,11 @@ public class GameManager : MonoBehaviour
 
             int leftPositiveNum = epidemicData.leftPositiveNum;
             if (leftPositiveNum > 0) {
-                int toDeadNum = GetNumHelper(leftPositiveNum, virusData.GetPositiveToDeadRate(pendingDays));
+                int toDeadNum = RoundByChance(leftPositiveNum, virusData.GetPositiveToDeadRate(pendingDays));
                 deadNum += toDeadNum;
                 leftPositiveNum -= toDeadNum;
 
-                int toHealthyNum = GetNumHelper(leftPositiveNum, virusData.GetPositiveToHealthyRate(pendingDays));
+                int toHealthyNum = RoundByChance(leftPositiveNum, virusData.GetPositiveToHealthyRate(pendingDays));
                 if (toHealthyNum > leftPositiveNum) {
                     toHealthyNum = leftPositiveNum;
                 }
@@ -713,18 +713,18 @@ public class GameManager : MonoBehaviour
         int lastInfectorNum = communityData.lastInfectorNum;
         if (lastInfectorNum > 0) {
             //小区内传播
-            int innerInfectNum = GetNumHelper(lastInfectorNum,
+            int innerInfectNum = RoundByChance(lastInfectorNum,
                 virusData.GetReproNumByDistance(0, inLockdown, moraleRole));
             Debug.Log($"{communityData.cname}预计内部传播" + innerInfectNum);
             infectNum += innerInfectNum;
             if (unFoundAsymptomaticNum > 0) {
                 if (acidTest) { //核酸检测传播
-                    int acidInfectNum = GetNumHelper(unFoundAsymptomaticNum,
+                    int acidInfectNum = RoundByChance(unFoundAsymptomaticNum,
                         virusData.GetAcidTestReproNum());
                     infectNum += acidInfectNum;
                 }
                 if (extraInfectionRatio > 0) {
-                    int extraInfectNum = GetNumHelper(unFoundAsymptomaticNum,
+                    int extraInfectNum = RoundByChance(unFoundAsymptomaticNum,
                         virusData.GetReproNum(extraInfectionRatio));
                     infectNum += extraInfectNum;
                 }
@@ -746,7 +746,7 @@ public class GameManager : MonoBehaviour
                 int pendingDays = day - dailyEpidemicData.day;
                 int recoverNum = dailyEpidemicData.leftRecoverNum;
                 if (recoverNum > 0) {
-                    int backNum = GetNumHelper(recoverNum,
+                    int backNum = RoundByChance(recoverNum,
                         virusData.GetRecoverToAsymptomaticRate(pendingDays));
                     if (backNum > 0) {
                         backNum = Mathf.Min(backNum, infectNum - actualInfectNum);
@@ -771,7 +771,7 @@ public class GameManager : MonoBehaviour
             if (unFoundNum > 0) {
                 int findNum = UnityEngine.Random.Range(unFoundAsymptomaticNum, unFoundNum + 1);
                 if (findNum > 0) {
-                    foundNum = GetNumHelper(findNum, GetAcidTestRecall(communityData.morale));
+                    foundNum = RoundByChance(findNum, GetAcidTestRecall(communityData.morale));
                     if (foundNum > 0) {
                         foundNum = Mathf.Min(foundNum, findNum);
                         foundAsymptomaticNum += foundNum;

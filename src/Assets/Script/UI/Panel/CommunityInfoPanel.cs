@@ -97,12 +97,12 @@ public class CommunityInfoPanel : Panel
         addedDeadNumText.text = communityData.addedDeadNum.ToString("N0");
         addedHealthyNumText.text = communityData.addedFoundRecoverNum.ToString("N0");
         int curPosPopulation = communityData.positiveNum + asymptomaticNum;
-        float ir = curPosPopulation * 1.0f / communityData.totalNum;
-        infectionRateText.text = ir.ToString("P2");
+        float infectionRate = curPosPopulation * 1.0f / communityData.totalNum;
+        infectionRateText.text = infectionRate.ToString("P2");
         if (curPosPopulation > 0)
         {
-            float ap = asymptomaticNum * 1.0f / curPosPopulation;
-            asymptomaticProportionText.text = ap.ToString("P2");
+            float asymptomaticProportion = asymptomaticNum * 1.0f / curPosPopulation;
+            asymptomaticProportionText.text = asymptomaticProportion.ToString("P2");
         }
         else
         {
@@ -110,8 +110,8 @@ public class CommunityInfoPanel : Panel
         }
         if (accPosNum > 0)
         {
-            float fr = communityData.deadNum * 1.0f / accPosNum;
-            deadRateText.text = fr.ToString("P2");
+            float deadRate = communityData.deadNum * 1.0f / accPosNum;
+            deadRateText.text = deadRate.ToString("P2");
         }
         else
         {

@@ -222,7 +222,7 @@ public class EventData
 
         EpidemicData epidemicData = gameData.epidemicData;
         int positiveNum = epidemicData.positiveNum + epidemicData.asymptomaticNum;
-        float positiveRate = (float)positiveNum / (float)epidemicData.totalNum;
+        float positiveRate = (float)positiveNum / epidemicData.totalNum;
         if (positiveRate < 0.01f)
         {
             return null;
@@ -242,9 +242,9 @@ public class EventData
             return null;
         }
 
-        int num = gameData.goods;
-        int num2 = GameUtils.GetCostGoodsNum(gameData.epidemicData, 3);
-        if (num >= num2)
+        int goods = gameData.goods;
+        int needGoodsNum = GameUtils.GetCostGoodsNum(gameData.epidemicData, 3);
+        if (goods >= needGoodsNum)
         {
             return null;
         }
