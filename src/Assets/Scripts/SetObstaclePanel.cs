@@ -303,8 +303,9 @@ public class SetObstaclePanel : Panel, IDragHandler, IBeginDragHandler, IEndDrag
         else if (length < Constant.BIG_WHITE_OBSTACLE_MIN_LENGTH && length > 0)
         {
             // 没超过最大，但是小于最小长度
-            relativePos *= (Mathf.Min(Constant.BIG_WHITE_OBSTACLE_MIN_LENGTH, maxLength) / length);
-            costBigWhiteNum = Mathf.CeilToInt(Mathf.Min(Constant.BIG_WHITE_OBSTACLE_MIN_LENGTH, maxLength) / Constant.PER_BIG_WHITE_OBSTACLE_LENGTH);
+            float minLength = Mathf.Min(Constant.BIG_WHITE_OBSTACLE_MIN_LENGTH, maxLength);
+            relativePos *= (minLength / length);
+            costBigWhiteNum = Mathf.CeilToInt(minLength / Constant.PER_BIG_WHITE_OBSTACLE_LENGTH);
         }
         else
         {
